@@ -1241,9 +1241,9 @@ namespace ResidentEvilWindowsMobile
 			}
 			this.aStarData[(int)sx][(int)sy] = b;
 			this.aStarData[(int)ex][(int)ey] = b2;
-			// When the best node is the start (no reachable neighbour), this is null. A caller
-			// such as moveUnitTo then dereferences it.
-			this.aStarNextNode = aStarNode5.next;
+			// When the best node is the start (no reachable neighbour), the start node itself is
+			// returned, so callers always get a node.
+			this.aStarNextNode = (aStarNode5.next != null) ? aStarNode5.next : aStarNode5;
 		}
 
 		/// <summary>

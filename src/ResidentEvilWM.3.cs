@@ -175,7 +175,7 @@ namespace ResidentEvilWindowsMobile {
 								unit.moveY = player.unit.tileY;
 							}
 						}
-						doAStar((int)unit.tileX, (int)unit.tileY, (int)unit.moveX, (int)unit.moveY);
+						doAStar(unit.tileX, unit.tileY, unit.moveX, unit.moveY);
 						setUnitDirOn(unit, (int)aStarNextNode.x, (int)aStarNextNode.y);
 					}
 				}
