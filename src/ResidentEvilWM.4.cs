@@ -337,7 +337,7 @@ namespace ResidentEvilWindowsMobile {
 									}
 									break;
 								// Weapon 5 aims by one of 16 sectors; facing 1, 7, 5, 3 maps to
-								// sectors 0, 4, 8, 12.
+								// sectors 0, 4, 8, 12, and a diagonal facing to the sector between.
 								case 5:
 									if (player.ammo[player.curWeapon] > 0) {
 										if (player.unit.dir == 1) {
@@ -348,6 +348,8 @@ namespace ResidentEvilWindowsMobile {
 											targetIndex = 8;
 										} else if (player.unit.dir == 3) {
 											targetIndex = 12;
+										} else {
+											targetIndex = (18 - 2 * player.unit.dir) % 16;
 										}
 
 										gameState = 901;

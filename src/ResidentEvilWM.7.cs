@@ -451,6 +451,9 @@ namespace ResidentEvilWindowsMobile {
 			int x = (frameW - cell * length) / 2;
 			int y = frameY + 8;
 			int[] colors = { 0x606060, 0xe0c020, 0xe02020 };
+			// Skipped frames redraw only the bar, so its background is cleared first.
+			setColor(0, 0, 0);
+			fillRect(x - 3, y - 4, cell * length + 6, 16);
 			for (int i = 0; i < length; i++) {
 				setColorInt(colors[unitAimBars[type][i]]);
 				fillRect(x + i * cell, y, cell - 1, 8);
