@@ -383,8 +383,7 @@ namespace ResidentEvilWindowsMobile {
 		}
 
 		/// <summary>
-		/// The knife lands as the swing ends: the aim bar position decides a miss, a weak or a full
-		/// hit on the target.
+		/// The knife lands: the aim bar position decides a miss, a weak or a full hit on the target.
 		/// </summary>
 		private void knifeHit() {
 			Unit target = unitList[targetIndex];

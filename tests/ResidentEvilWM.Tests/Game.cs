@@ -16,11 +16,13 @@ namespace ResidentEvilWindowsMobile.Tests {
 		const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 		public readonly ResidentEvilWM Form = new ResidentEvilWM();
 		public readonly string Dir;
+		readonly bool ownDir;
 
 		/// <param name="dir">Record folder; null makes a fresh temp folder. useBaseDir keeps the
 		/// program folder (where the constructor reads the options record).</param>
 		public Game(string dir = null, bool useBaseDir = false) {
 			if (!useBaseDir) {
+				ownDir = dir == null;
 				Dir = dir ?? Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rewm-" + Guid.NewGuid().ToString("N"))).FullName;
 				Set("applicationDirectory", Dir + Path.DirectorySeparatorChar);
 			}
@@ -123,7 +125,7 @@ namespace ResidentEvilWindowsMobile.Tests {
 
 		public void Dispose() {
 			Form.Dispose();
-			if (Dir != null) {
+			if (ownDir) {
 				try { Directory.Delete(Dir, true); } catch (IOException) { }
 			}
 		}

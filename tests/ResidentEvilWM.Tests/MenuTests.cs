@@ -80,6 +80,7 @@ namespace ResidentEvilWindowsMobile.Tests {
 				g.Press(Keys.Down);
 				Assert.Equal(4, g.Int("curScroll"));
 				int bottom = g.Int("maxScroll") - Menu(g, 2).menuHeight;
+				Assert.True(bottom > 4, "the help text is taller than its page");
 				for (int i = 0; i < 200 && g.Int("curScroll") < bottom; i++) {
 					g.Press(Keys.Down);
 				}
