@@ -222,6 +222,19 @@ namespace ResidentEvilWindowsMobile.Tests {
 		}
 
 		[Fact]
+		public void FromADiagonalFacingTheFlamerBurnsTheSectorBetween() {
+			using (var g = Fight(5, 1, 3, 4)) {
+				g.Set("targetIndex", 20);
+				g.Hero.dir = 0;
+				g.Press(Keys.Enter);
+				Assert.Equal(901, g.State);
+				Assert.Equal(2, g.Int("targetIndex"));
+				Assert.True(g.TickUntil(() => g.State == ResidentEvilWM.GAMESTATE_FIGHT, 60));
+				Assert.True(g.Unit(1).curHealth < 30);
+			}
+		}
+
+		[Fact]
 		public void OnlyFireOrGrenadesMayAimWhileTheSpiderLives() {
 			using (var g = Fight(1, 15)) {
 				g.Spawn(7, 4, 5);
