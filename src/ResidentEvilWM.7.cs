@@ -98,10 +98,14 @@ namespace ResidentEvilWindowsMobile {
 				return;
 			}
 			ev.used = true;
-			eventQueue[numQueued].type = ev.type;
-			eventQueue[numQueued].param1 = ev.param1;
-			eventQueue[numQueued].param2 = ev.param2;
+			copyEvent(eventQueue[numQueued], ev);
 			numQueued++;
+		}
+
+		private void copyEvent(REEvent to, REEvent from) {
+			to.type = from.type;
+			to.param1 = from.param1;
+			to.param2 = from.param2;
 		}
 
 		/// <summary>
@@ -132,14 +136,10 @@ namespace ResidentEvilWindowsMobile {
 				advanceSpecialEvent(false);
 			}
 			if (numQueued > 0) {
-				scratchEvent.type = eventQueue[0].type;
-				scratchEvent.param1 = eventQueue[0].param1;
-				scratchEvent.param2 = eventQueue[0].param2;
+				copyEvent(scratchEvent, eventQueue[0]);
 				numQueued--;
 				for (int i = 0; i < numQueued; i++) {
-					eventQueue[i].type = eventQueue[i + 1].type;
-					eventQueue[i].param1 = eventQueue[i + 1].param1;
-					eventQueue[i].param2 = eventQueue[i + 1].param2;
+					copyEvent(eventQueue[i], eventQueue[i + 1]);
 				}
 				runEvent(scratchEvent);
 			}
