@@ -251,6 +251,16 @@ namespace ResidentEvilWindowsMobile.Tests {
 		}
 
 		[Fact]
+		public void AType13BesideThePlayerStepsOntoHisTileAndStrikes() {
+			using (var g = new Game().InLevel(0, 2, 3, 1)) {
+				Unit crawler = g.Spawn(13, 3, 3);
+				Assert.True(g.TickUntil(() => g.Hero.curHealth < 100, 150));
+				Assert.Equal(new[] { 2, 3 }, new int[] { crawler.tileX, crawler.tileY });
+				Assert.Equal(92, g.Hero.curHealth);
+			}
+		}
+
+		[Fact]
 		public void ThePlayersDeathEndsInTheMenu() {
 			using (var g = new Game().InLevel(0, 2, 3, 1)) {
 				g.Spawn(2, 3, 3);
