@@ -259,19 +259,28 @@ namespace ResidentEvilWindowsMobile
 
         private void drawLine(int sx, int sy, int ex, int ey)
         {
-            graphics.DrawLine(new Pen(color), sx, sy, ex, ey);
+            using (Pen pen = new Pen(color))
+            {
+                graphics.DrawLine(pen, sx, sy, ex, ey);
+            }
         }
 
         private void drawRect(int x, int y, int dx, int dy)
         {
             // The width and height are reduced by one because DrawRectangle covers dx+1 by dy+1
             // pixels, which keeps the outline inside the dx by dy area.
-            graphics.DrawRectangle(new Pen(color), x, y, dx - 1, dy - 1);
+            using (Pen pen = new Pen(color))
+            {
+                graphics.DrawRectangle(pen, x, y, dx - 1, dy - 1);
+            }
         }
 
         private void fillRect(int x, int y, int dx, int dy)
         {
-            graphics.FillRectangle(new SolidBrush(color), x, y, dx, dy);
+            using (SolidBrush brush = new SolidBrush(color))
+            {
+                graphics.FillRectangle(brush, x, y, dx, dy);
+            }
         }
 
         private void setColor(int r, int g, int b)
@@ -294,9 +303,7 @@ namespace ResidentEvilWindowsMobile
             // An empty clip is left as it is, so later draws stay fully clipped.
             if (graphics.Clip.GetBounds(graphics).Width == 0 || graphics.Clip.GetBounds(graphics).Height == 0) return;
 
-            // This keeps the larger origin and the smaller size, not a true intersection. The
-            // result can extend past the old clip when x or y moves right or down.
-            Rectangle newBounds = new Rectangle(max((int)graphics.Clip.GetBounds(graphics).X, x), max((int)graphics.Clip.GetBounds(graphics).Y, y), min((int)graphics.Clip.GetBounds(graphics).Width, dx), min((int)graphics.Clip.GetBounds(graphics).Height, dy));
+            Rectangle newBounds = Rectangle.Intersect(Rectangle.Truncate(graphics.Clip.GetBounds(graphics)), new Rectangle(x, y, dx, dy));
             graphics.Clip = new Region(newBounds);
         }
 
@@ -496,7 +503,7 @@ namespace ResidentEvilWindowsMobile
                     // costs w draw calls per sprite.
                     for (int i = 0; i < w; i++)
                     {
-                        use_graphics.DrawImage(IMGs[imageIndex], new Rectangle(x + w - i, y, 1, h), sx + i, sy, 1, h, GraphicsUnit.Pixel, imageAttributes);
+                        use_graphics.DrawImage(IMGs[imageIndex], new Rectangle(x + w - 1 - i, y, 1, h), sx + i, sy, 1, h, GraphicsUnit.Pixel, imageAttributes);
                     }
                 }
             }

@@ -29,23 +29,25 @@ namespace ResidentEvilWindowsMobile
         }
 
         /// <summary>
-        /// Opens, starts asynchronously, then closes the handle at once; return codes are ignored,
-        /// so a missing file fails silently.
+        /// Opens and starts asynchronously; the handle stays open while the sound plays, until
+        /// Stop. Return codes are ignored, so a missing file fails silently.
         /// </summary>
         public void Play(String soundFileName)
         {
-            // The handle field is overwritten on every call, so it never refers to a sound still
-            // playing.
             SndOpen(soundFileName, ref hSound);
             SndPlayAsync(hSound, 0);
-            SndClose(hSound);
         }
         public void Stop()
         {
 
             // A zero handle with process scope stops every sound this process started, not one
-            // file.
+            // file. Then the handle of the last sound played is closed.
             SndStop(SND_SCOPE_PROCESS, IntPtr.Zero);
+            if (hSound != IntPtr.Zero)
+            {
+                SndClose(hSound);
+                hSound = IntPtr.Zero;
+            }
         }
         public void setVolume(uint volume)
         {

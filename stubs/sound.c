@@ -9,13 +9,40 @@
 #define ERR_FILE_NOT_FOUND 0x80070002u
 #define ERR_INVALID_HANDLE 0x80070006u
 
-static int playing;
+/* An open sound: the handle SndOpen gives out, until SndClose. */
+struct sound {
+    struct sound *next;
+    char path[];
+};
+
+static struct sound *opened;
+static struct sound *playing;
 static unsigned last_volume;
 static int volume_set;
+
+static struct sound **find(void *handle)
+{
+    struct sound **p;
+
+    for (p = &opened; *p != NULL; p = &(*p)->next)
+        if (*p == handle)
+            return p;
+    return NULL;
+}
+
+static void stop(void)
+{
+    if (playing) {
+        fprintf(stderr, "sound: stop\n");
+        fflush(stderr);
+        playing = NULL;
+    }
+}
 
 unsigned SndOpen(const char *path, void **handle)
 {
     FILE *f;
+    struct sound *s;
 
     if (handle == NULL)
         return ERR_INVALID_HANDLE;
@@ -23,27 +50,39 @@ unsigned SndOpen(const char *path, void **handle)
     if (path == NULL || (f = fopen(path, "rb")) == NULL)
         return ERR_FILE_NOT_FOUND;
     fclose(f);
-    *handle = strdup(path);
-    return *handle ? 0 : ERR_FILE_NOT_FOUND;
+    if ((s = malloc(sizeof *s + strlen(path) + 1)) == NULL)
+        return ERR_FILE_NOT_FOUND;
+    strcpy(s->path, path);
+    s->next = opened;
+    opened = s;
+    *handle = s;
+    return 0;
 }
 
 unsigned SndPlayAsync(void *handle, unsigned flags)
 {
     (void)flags;
-    if (handle == NULL)
+    if (handle == NULL || find(handle) == NULL)
         return ERR_INVALID_HANDLE;
-    fprintf(stderr, "sound: play %s\n", (const char *)handle);
+    fprintf(stderr, "sound: play %s\n", ((struct sound *)handle)->path);
     fflush(stderr);
-    playing = 1;
+    playing = handle;
     return 0;
 }
 
-/* Frees the handle; the (imaginary) playback continues. */
+/* Frees the handle; its sound, if still playing, ends with it. */
 unsigned SndClose(void *handle)
 {
-    if (handle == NULL)
+    struct sound **p;
+    struct sound *s;
+
+    if (handle == NULL || (p = find(handle)) == NULL)
         return ERR_INVALID_HANDLE;
-    free(handle);
+    s = *p;
+    *p = s->next;
+    if (playing == s)
+        stop();
+    free(s);
     return 0;
 }
 
@@ -51,11 +90,7 @@ unsigned SndStop(int scope, void *handle)
 {
     (void)scope;
     (void)handle;
-    if (playing) {
-        fprintf(stderr, "sound: stop\n");
-        fflush(stderr);
-        playing = 0;
-    }
+    stop();
     return 0;
 }
 

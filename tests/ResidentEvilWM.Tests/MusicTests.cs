@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -5,6 +8,9 @@ namespace ResidentEvilWindowsMobile.Tests {
 	/// <summary>The track checkMediaState picks (curMedia: 0 streets, 1 dogs, 2 intro, 3 boss, -1 none).</summary>
 	public class MusicTests {
 		static int Media(Game g) => g.Int("curMedia");
+		/// <summary>The sound handle of the track last played, and whether the sound API still takes it.</summary>
+		static IntPtr Handle(Game g) => (IntPtr)typeof(Sound).GetField("hSound", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(g.Get<Sound>("sound"));
+		static bool IsOpen(IntPtr handle) => (uint)typeof(Sound).GetMethod("SndPlayAsync", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { handle, 0u }) == 0;
 
 		[Fact]
 		public void TheTrackFollowsTitleGameAndRunMode() {
@@ -36,10 +42,16 @@ namespace ResidentEvilWindowsMobile.Tests {
 		[Fact]
 		public void SoundOffStopsTheTrackUntilItIsOnAgain() {
 			using (var g = new Game()) {
+				foreach (string wav in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.wav")) {
+					File.Copy(wav, Path.Combine(g.Dir, Path.GetFileName(wav)));
+				}
 				g.Press(Keys.Enter, Keys.Down, Keys.Down, Keys.Enter);
 				Assert.NotEqual(-1, Media(g));
+				IntPtr track = Handle(g);
+				Assert.True(IsOpen(track)); // still open while it plays
 				g.Press(Keys.Enter);
 				Assert.Equal(-1, Media(g));
+				Assert.False(IsOpen(track));
 				g.Tick(10);
 				Assert.Equal(-1, Media(g));
 				g.Press(Keys.Enter);
