@@ -62,7 +62,7 @@ unsigned SndOpen(const char *path, void **handle)
 unsigned SndPlayAsync(void *handle, unsigned flags)
 {
     (void)flags;
-    if (handle == NULL || find(handle) == NULL)
+    if (find(handle) == NULL)
         return ERR_INVALID_HANDLE;
     fprintf(stderr, "sound: play %s\n", ((struct sound *)handle)->path);
     fflush(stderr);
@@ -76,7 +76,7 @@ unsigned SndClose(void *handle)
     struct sound **p;
     struct sound *s;
 
-    if (handle == NULL || (p = find(handle)) == NULL)
+    if ((p = find(handle)) == NULL)
         return ERR_INVALID_HANDLE;
     s = *p;
     *p = s->next;
