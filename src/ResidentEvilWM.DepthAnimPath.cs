@@ -14,16 +14,16 @@ namespace ResidentEvilWindowsMobile
 		/// </summary>
 		private void drawForeground()
 		{
-			int num;
+			int insertAt;
 			int i;
 			int j;
 			int k;
-			int num2;
-			Rectangle rectangle = new Rectangle((int)this.graphics.Clip.GetBounds(this.graphics).X, (int)this.graphics.Clip.GetBounds(this.graphics).Y, (int)this.graphics.Clip.GetBounds(this.graphics).Width, (int)this.graphics.Clip.GetBounds(this.graphics).Height);
+			int z;
+			Rectangle clip = new Rectangle((int)this.graphics.Clip.GetBounds(this.graphics).X, (int)this.graphics.Clip.GetBounds(this.graphics).Y, (int)this.graphics.Clip.GetBounds(this.graphics).Width, (int)this.graphics.Clip.GetBounds(this.graphics).Height);
 			this.zSize = 0;
-			for (i = 0; i < 32; i++)
+			for (i = 0; i < TOTAL_UNITS; i++)
 			{
-				if (this.unitList[i].inUse && this.unitList[i].anim == 4 && !this.unitList[i].alwaysOnTop && this.curZone == (int)this.zoneData[(int)this.unitList[i].tileX][(int)this.unitList[i].tileY])
+				if (this.unitList[i].inUse && this.unitList[i].anim == 4 && !this.unitList[i].alwaysOnTop && this.curZone == this.zoneData[this.unitList[i].tileX][this.unitList[i].tileY])
 				{
 					j = this.getMapXFromTile(this.unitList[i].tileX, this.unitList[i].tileY) - this.cameraX;
 					k = this.getMapYFromTile(this.unitList[i].tileX, this.unitList[i].tileY) - this.cameraY;
@@ -33,57 +33,57 @@ namespace ResidentEvilWindowsMobile
 			i = 0;
 			while (i < this.numObjects)
 			{
-				if (this.objectList[(int)i].visible && this.curZone == (int)this.zoneData[(int)this.objectList[(int)i].tileX][(int)this.objectList[(int)i].tileY])
+				if (this.objectList[i].visible && this.curZone == this.zoneData[this.objectList[i].tileX][this.objectList[i].tileY])
 				{
 					// Objects with objectCoords[6] == 1 are skipped in this pass, and only those
 					// whose sprite box meets the clip rectangle are sorted.
-					if (this.objectCoords[(int)this.objectList[(int)i].type][6] != 1)
+					if (this.objectCoords[this.objectList[i].type][6] != 1)
 					{
-						j = this.objectList[(int)i].posX - this.cameraX + (int)this.objectCoords[(int)this.objectList[(int)i].type][2];
-						k = this.objectList[(int)i].posY - this.cameraY + (int)this.objectCoords[(int)this.objectList[(int)i].type][3];
-						Rectangle rectangle2 = new Rectangle(j, k, (int)this.objectCoords[(int)this.objectList[(int)i].type][0], (int)this.objectCoords[(int)this.objectList[(int)i].type][1]);
-						if (rectangle.IntersectsWith(rectangle2))
+						j = this.objectList[i].posX - this.cameraX + this.objectCoords[this.objectList[i].type][2];
+						k = this.objectList[i].posY - this.cameraY + this.objectCoords[this.objectList[i].type][3];
+						Rectangle bounds = new Rectangle(j, k, this.objectCoords[this.objectList[i].type][0], this.objectCoords[this.objectList[i].type][1]);
+						if (clip.IntersectsWith(bounds))
 						{
 							// The depth key is the object's far corner: tile plus its footprint,
 							// with [5] added on X and [4] on Y.
-							j = (int)(this.objectList[(int)i].tileX + this.objectCoords[(int)this.objectList[(int)i].type][5]);
-							k = (int)(this.objectList[(int)i].tileY + this.objectCoords[(int)this.objectList[(int)i].type][4]);
-							num = -1;
-							num2 = 0;
+							j = this.objectList[i].tileX + this.objectCoords[this.objectList[i].type][5];
+							k = this.objectList[i].tileY + this.objectCoords[this.objectList[i].type][4];
+							insertAt = -1;
+							z = 0;
 							// An element is inserted right after the last element it lies in front
-							// of (per pointIntersect). num resets to -1 on each such hit, so only
+							// of (per pointIntersect). insertAt resets to -1 on each such hit, so only
 							// a run of "behind" entries at the tail decides where it goes. If
 							// there is no such run, it is appended.
-							while (num2 < this.zSize)
+							while (z < this.zSize)
 							{
-								if (this.pointIntersect((int)this.objectList[(int)this.zOrder[num2]].tileX, (int)this.objectList[(int)this.zOrder[num2]].tileY, 0, 0, j, k))
+								if (this.pointIntersect(this.objectList[this.zOrder[z]].tileX, this.objectList[this.zOrder[z]].tileY, 0, 0, j, k))
 								{
-									num = -1;
+									insertAt = -1;
 								}
-								else if (num == -1)
+								else if (insertAt == -1)
 								{
-									num = num2;
+									insertAt = z;
 								}
-								num2++;
+								z++;
 							}
-							if (num == -1)
+							if (insertAt == -1)
 							{
-								this.zOrder[(int)this.zSize] = (short)i;
-								this.zType[(int)this.zSize] = 0;
+								this.zOrder[this.zSize] = (short)i;
+								this.zType[this.zSize] = 0;
 							}
 							else
 							{
 								// Shifting right by one needs zOrder and zType to hold at least
 								// the total number of elements that can be sorted.
-								int l = (int)this.zSize;
-								while (l > num)
+								int l = this.zSize;
+								while (l > insertAt)
 								{
 									this.zOrder[l] = this.zOrder[l - 1];
 									this.zType[l] = this.zType[l - 1];
 									l--;
 								}
-								this.zOrder[num] = (short)i;
-								this.zType[num] = 0;
+								this.zOrder[insertAt] = (short)i;
+								this.zType[insertAt] = 0;
 							}
 							this.zSize += 1;
 						}
@@ -92,61 +92,61 @@ namespace ResidentEvilWindowsMobile
 				i++;
 			}
 			i = 0;
-			while (i < 32)
+			while (i < TOTAL_UNITS)
 			{
-				if (this.unitList[i].inUse && this.curZone == (int)this.zoneData[(int)this.unitList[i].tileX][(int)this.unitList[i].tileY])
+				if (this.unitList[i].inUse && this.curZone == this.zoneData[this.unitList[i].tileX][this.unitList[i].tileY])
 				{
 					if (this.unitList[i].anim != 4 || this.unitList[i].alwaysOnTop)
 					{
 						// Units use tile+1 as their depth key, like an object with a 1x1
 						// footprint.
-						j = (int)(this.unitList[i].tileX + 1);
-						k = (int)(this.unitList[i].tileY + 1);
-						num = -1;
-						num2 = 0;
-						while (num2 < this.zSize)
+						j = this.unitList[i].tileX + 1;
+						k = this.unitList[i].tileY + 1;
+						insertAt = -1;
+						z = 0;
+						while (z < this.zSize)
 						{
-							sbyte b = this.zType[num2];
-							if (b == 0)
+							sbyte type = this.zType[z];
+							if (type == 0)
 							{
-								if (this.pointIntersect((int)this.objectList[(int)this.zOrder[num2]].tileX, (int)this.objectList[(int)this.zOrder[num2]].tileY, 0, 0, j, k))
+								if (this.pointIntersect(this.objectList[this.zOrder[z]].tileX, this.objectList[this.zOrder[z]].tileY, 0, 0, j, k))
 								{
-									num = -1;
+									insertAt = -1;
 								}
-								else if (num == -1)
+								else if (insertAt == -1)
 								{
-									num = num2;
+									insertAt = z;
 								}
 							}
-							else if (b == 1)
+							else if (type == 1)
 							{
-								if (this.pointIntersect((int)this.unitList[(int)this.zOrder[num2]].tileX, (int)this.unitList[(int)this.zOrder[num2]].tileY, 0, 0, j, k))
+								if (this.pointIntersect(this.unitList[this.zOrder[z]].tileX, this.unitList[this.zOrder[z]].tileY, 0, 0, j, k))
 								{
-									num = -1;
+									insertAt = -1;
 								}
-								else if (num == -1)
+								else if (insertAt == -1)
 								{
-									num = num2;
+									insertAt = z;
 								}
 							}
-							num2++;
+							z++;
 						}
-						if (num == -1)
+						if (insertAt == -1)
 						{
-							this.zOrder[(int)this.zSize] = (short)i;
-							this.zType[(int)this.zSize] = 1;
+							this.zOrder[this.zSize] = (short)i;
+							this.zType[this.zSize] = 1;
 						}
 						else
 						{
-							int l = (int)this.zSize;
-							while (l > num)
+							int l = this.zSize;
+							while (l > insertAt)
 							{
 								this.zOrder[l] = this.zOrder[l - 1];
 								this.zType[l] = this.zType[l - 1];
 								l--;
 							}
-							this.zOrder[num] = (short)i;
-							this.zType[num] = 1;
+							this.zOrder[insertAt] = (short)i;
+							this.zType[insertAt] = 1;
 						}
 						this.zSize += 1;
 					}
@@ -154,149 +154,149 @@ namespace ResidentEvilWindowsMobile
 				i++;
 			}
 			i = 0;
-			while (i < 10)
+			while (i < TOTAL_PROJECTILES)
 			{
 				if (this.projectiles[i].inUse)
 				{
-					j = (int)this.projectiles[i].feedback.tileX;
-					k = (int)this.projectiles[i].feedback.tileY;
-					num = -1;
-					num2 = 0;
-					while (num2 < this.zSize)
+					j = this.projectiles[i].feedback.tileX;
+					k = this.projectiles[i].feedback.tileY;
+					insertAt = -1;
+					z = 0;
+					while (z < this.zSize)
 					{
-						sbyte b2 = this.zType[num2];
-						if (b2 == 0)
+						sbyte type = this.zType[z];
+						if (type == 0)
 						{
 							// Projectiles and feedbacks compare against tiles directly, with no
 							// pointIntersect, and against each other by screen y.
-							if (j >= (int)this.objectList[(int)this.zOrder[num2]].tileX && k >= (int)this.objectList[(int)this.zOrder[num2]].tileY)
+							if (j >= this.objectList[this.zOrder[z]].tileX && k >= this.objectList[this.zOrder[z]].tileY)
 							{
-								num = -1;
+								insertAt = -1;
 							}
-							else if (num == -1)
+							else if (insertAt == -1)
 							{
-								num = num2;
+								insertAt = z;
 							}
 						}
-						else if (b2 == 1)
+						else if (type == 1)
 						{
-							if (j >= (int)this.unitList[(int)this.zOrder[num2]].tileX && k >= (int)this.unitList[(int)this.zOrder[num2]].tileY)
+							if (j >= this.unitList[this.zOrder[z]].tileX && k >= this.unitList[this.zOrder[z]].tileY)
 							{
-								num = -1;
+								insertAt = -1;
 							}
-							else if (num == -1)
+							else if (insertAt == -1)
 							{
-								num = num2;
+								insertAt = z;
 							}
 						}
-						else if (b2 == 2)
+						else if (type == 2)
 						{
-							if ((int)this.projectiles[i].feedback.y >= (int)this.projectiles[(int)this.zOrder[num2]].feedback.y)
+							if (this.projectiles[i].feedback.y >= this.projectiles[this.zOrder[z]].feedback.y)
 							{
-								num = -1;
+								insertAt = -1;
 							}
-							else if (num == -1)
+							else if (insertAt == -1)
 							{
-								num = num2;
+								insertAt = z;
 							}
 						}
-						num2++;
+						z++;
 					}
-					if (num == -1)
+					if (insertAt == -1)
 					{
-						this.zOrder[(int)this.zSize] = (short)i;
-						this.zType[(int)this.zSize] = 2;
+						this.zOrder[this.zSize] = (short)i;
+						this.zType[this.zSize] = 2;
 					}
 					else
 					{
-						int l = (int)this.zSize;
-						while (l > num)
+						int l = this.zSize;
+						while (l > insertAt)
 						{
 							this.zOrder[l] = this.zOrder[l - 1];
 							this.zType[l] = this.zType[l - 1];
 							l--;
 						}
-						this.zOrder[num] = (short)i;
-						this.zType[num] = 2;
+						this.zOrder[insertAt] = (short)i;
+						this.zType[insertAt] = 2;
 					}
 					this.zSize += 1;
 				}
 				i++;
 			}
 			i = 0;
-			while (i < 5)
+			while (i < TOTAL_FEEDBACKS)
 			{
 				if (this.feedbacks[i].inUse)
 				{
-					j = (int)this.feedbacks[i].tileX;
-					k = (int)this.feedbacks[i].tileY;
-					num = -1;
-					num2 = 0;
-					while (num2 < this.zSize)
+					j = this.feedbacks[i].tileX;
+					k = this.feedbacks[i].tileY;
+					insertAt = -1;
+					z = 0;
+					while (z < this.zSize)
 					{
-						sbyte type = this.zType[num2];
+						sbyte type = this.zType[z];
 						if (type == 0)
 						{
-							if (j >= (int)this.objectList[(int)this.zOrder[num2]].tileX && k >= (int)this.objectList[(int)this.zOrder[num2]].tileY)
+							if (j >= this.objectList[this.zOrder[z]].tileX && k >= this.objectList[this.zOrder[z]].tileY)
 							{
-								num = -1;
+								insertAt = -1;
 							}
-							else if (num == -1)
+							else if (insertAt == -1)
 							{
-								num = num2;
+								insertAt = z;
 							}
 						}
 						else if (type == 1)
 						{
-							if (j >= (int)this.unitList[(int)this.zOrder[num2]].tileX && k >= (int)this.unitList[(int)this.zOrder[num2]].tileY)
+							if (j >= this.unitList[this.zOrder[z]].tileX && k >= this.unitList[this.zOrder[z]].tileY)
 							{
-								num = -1;
+								insertAt = -1;
 							}
-							else if (num == -1)
+							else if (insertAt == -1)
 							{
-								num = num2;
+								insertAt = z;
 							}
 						}
 						else if (type == 2)
 						{
-							if ((int)this.feedbacks[i].y >= (int)this.projectiles[(int)this.zOrder[num2]].feedback.y)
+							if (this.feedbacks[i].y >= this.projectiles[this.zOrder[z]].feedback.y)
 							{
-								num = -1;
+								insertAt = -1;
 							}
-							else if (num == -1)
+							else if (insertAt == -1)
 							{
-								num = num2;
+								insertAt = z;
 							}
 						}
 						else if (type == 3)
 						{
-							if ((int)this.feedbacks[i].y >= (int)this.feedbacks[(int)this.zOrder[num2]].y)
+							if (this.feedbacks[i].y >= this.feedbacks[this.zOrder[z]].y)
 							{
-								num = -1;
+								insertAt = -1;
 							}
-							else if (num == -1)
+							else if (insertAt == -1)
 							{
-								num = num2;
+								insertAt = z;
 							}
 						}
-						num2++;
+						z++;
 					}
-					if (num == -1)
+					if (insertAt == -1)
 					{
-						this.zOrder[(int)this.zSize] = (short)i;
-						this.zType[(int)this.zSize] = 3;
+						this.zOrder[this.zSize] = (short)i;
+						this.zType[this.zSize] = 3;
 					}
 					else
 					{
-						int l = (int)this.zSize;
-						while (l > num)
+						int l = this.zSize;
+						while (l > insertAt)
 						{
 							this.zOrder[l] = this.zOrder[l - 1];
 							this.zType[l] = this.zType[l - 1];
 							l--;
 						}
-						this.zOrder[num] = (short)i;
-						this.zType[num] = 3;
+						this.zOrder[insertAt] = (short)i;
+						this.zType[insertAt] = 3;
 					}
 					this.zSize += 1;
 				}
@@ -305,22 +305,22 @@ namespace ResidentEvilWindowsMobile
 			i = 0;
 			while (i < this.zSize)
 			{
-				sbyte b3 = this.zType[i];
-				if (b3 == 0)
+				sbyte type = this.zType[i];
+				if (type == 0)
 				{
-					this.drawObject(this.zOrder[i], this.objectList[(int)this.zOrder[i]].posX - this.cameraX, this.objectList[(int)this.zOrder[i]].posY - this.cameraY);
+					this.drawObject(this.zOrder[i], this.objectList[this.zOrder[i]].posX - this.cameraX, this.objectList[this.zOrder[i]].posY - this.cameraY);
 				}
-				else if (b3 == 1)
+				else if (type == 1)
 				{
-					j = this.getMapXFromTile(this.unitList[(int)this.zOrder[i]].tileX, this.unitList[(int)this.zOrder[i]].tileY) - this.cameraX;
-					k = this.getMapYFromTile(this.unitList[(int)this.zOrder[i]].tileX, this.unitList[(int)this.zOrder[i]].tileY) - this.cameraY;
-					this.drawUnit(this.unitList[(int)this.zOrder[i]], j, k);
+					j = this.getMapXFromTile(this.unitList[this.zOrder[i]].tileX, this.unitList[this.zOrder[i]].tileY) - this.cameraX;
+					k = this.getMapYFromTile(this.unitList[this.zOrder[i]].tileX, this.unitList[this.zOrder[i]].tileY) - this.cameraY;
+					this.drawUnit(this.unitList[this.zOrder[i]], j, k);
 				}
-				else if (b3 == 2)
+				else if (type == 2)
 				{
 					this.drawProjectile(this.zOrder[i]);
 				}
-				else if (b3 == 3)
+				else if (type == 3)
 				{
 					this.drawFeedback(this.zOrder[i]);
 				}
@@ -329,18 +329,18 @@ namespace ResidentEvilWindowsMobile
 			// A door that belongs to another zone is still drawn when the tile before it, on the
 			// side given by flipped, is in the current zone, so doorways on the room edge stay
 			// visible.
-			for (i = 0; i < (int)this.numObjects; i++)
+			for (i = 0; i < this.numObjects; i++)
 			{
-				if (this.objectList[i].door && this.objectList[i].visible && this.curZone != (int)this.zoneData[(int)this.objectList[i].tileX][(int)this.objectList[i].tileY])
+				if (this.objectList[i].door && this.objectList[i].visible && this.curZone != this.zoneData[this.objectList[i].tileX][this.objectList[i].tileY])
 				{
 					bool adjacent;
 					if (!this.objectList[i].flipped)
 					{
-						adjacent = this.objectList[i].tileX != 0 && this.curZone == (int)this.zoneData[(int)(this.objectList[i].tileX - 1)][(int)this.objectList[i].tileY];
+						adjacent = this.objectList[i].tileX != 0 && this.curZone == this.zoneData[this.objectList[i].tileX - 1][this.objectList[i].tileY];
 					}
 					else
 					{
-						adjacent = this.objectList[i].tileY != 0 && this.curZone == (int)this.zoneData[(int)this.objectList[i].tileX][(int)(this.objectList[i].tileY - 1)];
+						adjacent = this.objectList[i].tileY != 0 && this.curZone == this.zoneData[this.objectList[i].tileX][this.objectList[i].tileY - 1];
 					}
 					if (adjacent)
 					{
@@ -360,9 +360,7 @@ namespace ResidentEvilWindowsMobile
 		/// </summary>
 		private int getAdjustedSpeed(int speed, int numFrames)
 		{
-			int num = speed * this.deltaTime >> 6;
-			num = this.clamp(num, 1, 65536 / numFrames + 1);
-			return num;
+			return this.clamp(speed * this.deltaTime >> 6, 1, 65536 / numFrames + 1);
 		}
 
 		/// <summary>
@@ -377,18 +375,18 @@ namespace ResidentEvilWindowsMobile
 				return;
 			}
 			Unit unit;
-			for (int i = 0; i < 32; i++)
+			for (int i = 0; i < TOTAL_UNITS; i++)
 			{
 				if (this.unitList[i].inUse && !this.unitList[i].ignoreUpdate)
 				{
-					if (this.curZone == (int)this.zoneData[(int)this.unitList[i].tileX][(int)this.unitList[i].tileY] || this.isUnitSpecial(this.unitList[i]))
+					if (this.curZone == this.zoneData[this.unitList[i].tileX][this.unitList[i].tileY] || this.isUnitSpecial(this.unitList[i]))
 					{
 						unit = this.unitList[i];
 						unit.newAnimCycle = false;
 						// Anims with a speed of 0 never advance and never finish a cycle.
-						if (this.anims[(int)unit.type][(int)unit.anim][1] != 0)
+						if (this.anims[unit.type][unit.anim][1] != 0)
 						{
-							unit.uAnim += this.getAdjustedSpeed((int)this.anims[(int)unit.type][(int)unit.anim][1] * 256, (int)this.anims[(int)unit.type][(int)unit.anim][0]);
+							unit.uAnim += this.getAdjustedSpeed(this.anims[unit.type][unit.anim][1] * 256, this.anims[unit.type][unit.anim][0]);
 							if (unit.uAnim >= 65534)
 							{
 								unit.uAnim = 0;
@@ -396,7 +394,7 @@ namespace ResidentEvilWindowsMobile
 								// For movement anims, where [2] equals the frame count, the tile
 								// step is committed only at the end of the cycle. Example: dir 1
 								// adds 1 to tileX.
-								if ((int)this.anims[(int)unit.type][(int)unit.anim][2] == (int)this.anims[(int)unit.type][(int)unit.anim][0])
+								if (this.anims[unit.type][unit.anim][2] == this.anims[unit.type][unit.anim][0])
 								{
 									if (unit.dir == 1)
 									{
@@ -428,7 +426,7 @@ namespace ResidentEvilWindowsMobile
 									case 4:
 										// The player dying ends in initLoop, and the return skips
 										// the rest of the updates for this tick.
-										this.initLoop(1, ResidentEvilWM.GAMESTATE_MENU);
+										this.initLoop(RE_LOOP_MENU, ResidentEvilWM.GAMESTATE_MENU);
 										return;
 									case 3:
 										if ((this.gameState & ResidentEvilWM.GAMESTATE_BATTLE) != 0)
@@ -479,7 +477,7 @@ namespace ResidentEvilWindowsMobile
 										this.refreshZone();
 										break;
 									case 1:
-										if ((int)this.eventStatus == 2 || !this.isUnitDoneMoving(unit))
+										if (this.eventStatus == 2 || !this.isUnitDoneMoving(unit))
 										{
 											this.setAnim(unit, 1);
 										}
@@ -640,24 +638,24 @@ namespace ResidentEvilWindowsMobile
 									break;
 								}
 							}
-							if (this.anims[(int)unit.type][(int)unit.anim][2] != 0)
+							if (this.anims[unit.type][unit.anim][2] != 0)
 							{
 								unit.lastMoveTime = this.curTime;
 							}
 							unit.lastFrame = unit.frame;
 							// frame = uAnim * frames / 65536. Example: uAnim 32768 with 8 frames
 							// gives frame 4.
-							unit.frame = (sbyte)((int)unit.uAnim * (int)this.anims[(int)unit.type][(int)unit.anim][0] >> 16);
+							unit.frame = (sbyte)(unit.uAnim * this.anims[unit.type][unit.anim][0] >> 16);
 						}
 					}
 				}
 			}
-			for (int i = 0; i < 5; i++)
+			for (int i = 0; i < TOTAL_FEEDBACKS; i++)
 			{
 				if (this.feedbacks[i].inUse && !this.feedbacks[i].ignoreUpdate)
 				{
-					this.feedbacks[i].uAnim += this.getAdjustedSpeed((int)ResidentEvilWM.feedbackAnims[(int)this.feedbacks[i].type][1] * 256, (int)ResidentEvilWM.feedbackAnims[(int)this.feedbacks[i].type][0]);
-					this.feedbacks[i].frame = (sbyte)((int)this.feedbacks[i].uAnim * (int)ResidentEvilWM.feedbackAnims[(int)this.feedbacks[i].type][0] >> 16);
+					this.feedbacks[i].uAnim += this.getAdjustedSpeed(ResidentEvilWM.feedbackAnims[this.feedbacks[i].type][1] * 256, ResidentEvilWM.feedbackAnims[this.feedbacks[i].type][0]);
+					this.feedbacks[i].frame = (sbyte)(this.feedbacks[i].uAnim * ResidentEvilWM.feedbackAnims[this.feedbacks[i].type][0] >> 16);
 					// Feedbacks are single-shot and freed at the end of their cycle. Projectile
 					// sprites loop instead.
 					if (this.feedbacks[i].uAnim >= 65534)
@@ -666,12 +664,12 @@ namespace ResidentEvilWindowsMobile
 					}
 				}
 			}
-			for (int i = 0; i < 10; i++)
+			for (int i = 0; i < TOTAL_PROJECTILES; i++)
 			{
 				if (this.projectiles[i].inUse && !this.projectiles[i].feedback.ignoreUpdate)
 				{
-					this.projectiles[i].feedback.uAnim += this.getAdjustedSpeed((int)ResidentEvilWM.feedbackAnims[(int)this.projectiles[i].feedback.type][1] * 256, (int)ResidentEvilWM.feedbackAnims[(int)this.projectiles[i].feedback.type][0]);
-					this.projectiles[i].feedback.frame = (sbyte)((int)this.projectiles[i].feedback.uAnim * (int)ResidentEvilWM.feedbackAnims[(int)this.projectiles[i].feedback.type][0] >> 16);
+					this.projectiles[i].feedback.uAnim += this.getAdjustedSpeed(ResidentEvilWM.feedbackAnims[this.projectiles[i].feedback.type][1] * 256, ResidentEvilWM.feedbackAnims[this.projectiles[i].feedback.type][0]);
+					this.projectiles[i].feedback.frame = (sbyte)(this.projectiles[i].feedback.uAnim * ResidentEvilWM.feedbackAnims[this.projectiles[i].feedback.type][0] >> 16);
 					if (this.projectiles[i].feedback.uAnim >= 65534)
 					{
 						this.projectiles[i].feedback.uAnim = 0;
@@ -691,21 +689,21 @@ namespace ResidentEvilWindowsMobile
 			{
 				return;
 			}
-			for (int i = 0; i < 32; i++)
+			for (int i = 0; i < TOTAL_UNITS; i++)
 			{
 				if (this.unitList[i].inUse)
 				{
 					this.unitList[i].ignoreUpdate = false;
 				}
 			}
-			for (int i = 0; i < 5; i++)
+			for (int i = 0; i < TOTAL_FEEDBACKS; i++)
 			{
 				if (this.feedbacks[i].inUse)
 				{
 					this.feedbacks[i].ignoreUpdate = false;
 				}
 			}
-			for (int i = 0; i < 10; i++)
+			for (int i = 0; i < TOTAL_PROJECTILES; i++)
 			{
 				if (this.projectiles[i].inUse)
 				{
@@ -724,7 +722,7 @@ namespace ResidentEvilWindowsMobile
 			{
 				return;
 			}
-			if (this.anims[(int)curUnit.type][anim][0] == 0)
+			if (this.anims[curUnit.type][anim][0] == 0)
 			{
 				anim = 1;
 			}
@@ -733,11 +731,11 @@ namespace ResidentEvilWindowsMobile
 			// curWeapon.
 			if ((this.gameState & ResidentEvilWM.GAMESTATE_BATTLE) != 0 || this.runMode)
 			{
-				if (anim == 0 && this.anims[(int)curUnit.type][8][0] != 0)
+				if (anim == 0 && this.anims[curUnit.type][8][0] != 0)
 				{
 					anim = 8;
 				}
-				if (anim == 1 && this.anims[(int)curUnit.type][12][0] != 0)
+				if (anim == 1 && this.anims[curUnit.type][12][0] != 0)
 				{
 					anim = 12;
 				}
@@ -778,7 +776,7 @@ namespace ResidentEvilWindowsMobile
 			}
 			// Moving anims need an odd direction (1, 3, 5, 7), so an even dir is turned to the
 			// next one.
-			if (this.anims[(int)curUnit.type][(int)curUnit.anim][2] != 0 && curUnit.dir % 2 == 0)
+			if (this.anims[curUnit.type][curUnit.anim][2] != 0 && curUnit.dir % 2 == 0)
 			{
 				this.setDir(curUnit, curUnit.dir + 1);
 			}
@@ -793,8 +791,8 @@ namespace ResidentEvilWindowsMobile
 		{
 			int i;
 			int j;
-			int num;
-			int num2;
+			int dy;
+			int dx;
 			for (i = 0; i < this.mapWidth; i++)
 			{
 				for (j = 0; j < this.mapHeight; j++)
@@ -802,25 +800,25 @@ namespace ResidentEvilWindowsMobile
 					this.aStarData[i][j] = 0;
 					if (this.leftWallData[i][j] != -1)
 					{
-						this.aStarData[i][j] = (sbyte)((int)this.aStarData[i][j] | 2);
+						this.aStarData[i][j] = (sbyte)(this.aStarData[i][j] | 2);
 					}
 					if (this.rightWallData[i][j] != -1)
 					{
-						this.aStarData[i][j] = (sbyte)((int)this.aStarData[i][j] | 1);
+						this.aStarData[i][j] = (sbyte)(this.aStarData[i][j] | 1);
 					}
 				}
 			}
 			// Index 0 is skipped, so unit 0 never blocks paths.
 			i = 1;
-			while (i < 32)
+			while (i < TOTAL_UNITS)
 			{
 				if (this.unitList[i].inUse)
 				{
 					// Type 11 occupies its tile and the tile to the right, whatever its anim.
 					if (this.unitList[i].type == 11)
 					{
-						this.aStarData[(int)this.unitList[i].tileX][(int)this.unitList[i].tileY] = (sbyte)((int)this.aStarData[(int)this.unitList[i].tileX][(int)this.unitList[i].tileY] | 240);
-						this.aStarData[(int)(this.unitList[i].tileX + 1)][(int)this.unitList[i].tileY] = (sbyte)((int)this.aStarData[(int)(this.unitList[i].tileX + 1)][(int)this.unitList[i].tileY] | 240);
+						this.aStarData[this.unitList[i].tileX][this.unitList[i].tileY] = (sbyte)(this.aStarData[this.unitList[i].tileX][this.unitList[i].tileY] | 240);
+						this.aStarData[this.unitList[i].tileX + 1][this.unitList[i].tileY] = (sbyte)(this.aStarData[this.unitList[i].tileX + 1][this.unitList[i].tileY] | 240);
 					}
 					// Units in anim 3 or 4 add no blocking for their body. Other types not listed
 					// here never block.
@@ -828,24 +826,24 @@ namespace ResidentEvilWindowsMobile
 					{
 						if (this.unitList[i].type == 3 || this.unitList[i].type == 4 || this.unitList[i].type == 5)
 						{
-							this.aStarData[(int)this.unitList[i].tileX][(int)this.unitList[i].tileY] = (sbyte)((int)this.aStarData[(int)this.unitList[i].tileX][(int)this.unitList[i].tileY] | 240);
+							this.aStarData[this.unitList[i].tileX][this.unitList[i].tileY] = (sbyte)(this.aStarData[this.unitList[i].tileX][this.unitList[i].tileY] | 240);
 						}
 						else if (this.unitList[i].type == 6)
 						{
-							this.aStarData[(int)(this.unitList[i].tileX - 1)][(int)(this.unitList[i].tileY - 1)] = (sbyte)((int)this.aStarData[(int)(this.unitList[i].tileX - 1)][(int)(this.unitList[i].tileY - 1)] | 240);
-							this.aStarData[(int)this.unitList[i].tileX][(int)(this.unitList[i].tileY - 1)] = (sbyte)((int)this.aStarData[(int)this.unitList[i].tileX][(int)(this.unitList[i].tileY - 1)] | 240);
-							this.aStarData[(int)(this.unitList[i].tileX + 1)][(int)(this.unitList[i].tileY - 1)] = (sbyte)((int)this.aStarData[(int)(this.unitList[i].tileX + 1)][(int)(this.unitList[i].tileY - 1)] | 240);
-							this.aStarData[(int)(this.unitList[i].tileX - 1)][(int)this.unitList[i].tileY] = (sbyte)((int)this.aStarData[(int)(this.unitList[i].tileX - 1)][(int)this.unitList[i].tileY] | 240);
-							this.aStarData[(int)this.unitList[i].tileX][(int)this.unitList[i].tileY] = (sbyte)((int)this.aStarData[(int)this.unitList[i].tileX][(int)this.unitList[i].tileY] | 240);
-							this.aStarData[(int)(this.unitList[i].tileX + 1)][(int)this.unitList[i].tileY] = (sbyte)((int)this.aStarData[(int)(this.unitList[i].tileX + 1)][(int)this.unitList[i].tileY] | 240);
-							this.aStarData[(int)(this.unitList[i].tileX - 1)][(int)(this.unitList[i].tileY + 1)] = (sbyte)((int)this.aStarData[(int)(this.unitList[i].tileX - 1)][(int)(this.unitList[i].tileY + 1)] | 240);
-							this.aStarData[(int)this.unitList[i].tileX][(int)(this.unitList[i].tileY + 1)] = (sbyte)((int)this.aStarData[(int)this.unitList[i].tileX][(int)(this.unitList[i].tileY + 1)] | 240);
-							this.aStarData[(int)(this.unitList[i].tileX + 1)][(int)(this.unitList[i].tileY + 1)] = (sbyte)((int)this.aStarData[(int)(this.unitList[i].tileX + 1)][(int)(this.unitList[i].tileY + 1)] | 240);
+							this.aStarData[this.unitList[i].tileX - 1][this.unitList[i].tileY - 1] = (sbyte)(this.aStarData[this.unitList[i].tileX - 1][this.unitList[i].tileY - 1] | 240);
+							this.aStarData[this.unitList[i].tileX][this.unitList[i].tileY - 1] = (sbyte)(this.aStarData[this.unitList[i].tileX][this.unitList[i].tileY - 1] | 240);
+							this.aStarData[this.unitList[i].tileX + 1][this.unitList[i].tileY - 1] = (sbyte)(this.aStarData[this.unitList[i].tileX + 1][this.unitList[i].tileY - 1] | 240);
+							this.aStarData[this.unitList[i].tileX - 1][this.unitList[i].tileY] = (sbyte)(this.aStarData[this.unitList[i].tileX - 1][this.unitList[i].tileY] | 240);
+							this.aStarData[this.unitList[i].tileX][this.unitList[i].tileY] = (sbyte)(this.aStarData[this.unitList[i].tileX][this.unitList[i].tileY] | 240);
+							this.aStarData[this.unitList[i].tileX + 1][this.unitList[i].tileY] = (sbyte)(this.aStarData[this.unitList[i].tileX + 1][this.unitList[i].tileY] | 240);
+							this.aStarData[this.unitList[i].tileX - 1][this.unitList[i].tileY + 1] = (sbyte)(this.aStarData[this.unitList[i].tileX - 1][this.unitList[i].tileY + 1] | 240);
+							this.aStarData[this.unitList[i].tileX][this.unitList[i].tileY + 1] = (sbyte)(this.aStarData[this.unitList[i].tileX][this.unitList[i].tileY + 1] | 240);
+							this.aStarData[this.unitList[i].tileX + 1][this.unitList[i].tileY + 1] = (sbyte)(this.aStarData[this.unitList[i].tileX + 1][this.unitList[i].tileY + 1] | 240);
 						}
 						else if (this.unitList[i].type == 1 && this.unitList[i].anim == 7)
 						{
-							this.aStarData[(int)(this.unitList[i].tileX + 1)][(int)this.unitList[i].tileY] = (sbyte)((int)this.aStarData[(int)(this.unitList[i].tileX + 1)][(int)this.unitList[i].tileY] | 240);
-							this.aStarData[(int)(this.unitList[i].tileX + 2)][(int)this.unitList[i].tileY] = (sbyte)((int)this.aStarData[(int)(this.unitList[i].tileX + 2)][(int)this.unitList[i].tileY] | 240);
+							this.aStarData[this.unitList[i].tileX + 1][this.unitList[i].tileY] = (sbyte)(this.aStarData[this.unitList[i].tileX + 1][this.unitList[i].tileY] | 240);
+							this.aStarData[this.unitList[i].tileX + 2][this.unitList[i].tileY] = (sbyte)(this.aStarData[this.unitList[i].tileX + 2][this.unitList[i].tileY] | 240);
 						}
 					}
 				}
@@ -854,9 +852,9 @@ namespace ResidentEvilWindowsMobile
 			i = 0;
 			while (i < this.numObjects)
 			{
-				if (this.objectList[(int)i].visible)
+				if (this.objectList[i].visible)
 				{
-					j = (int)this.objectList[(int)i].type;
+					j = this.objectList[i].type;
 					if (this.objectCoords[j][7] != 0)
 					{
 						// Objects with objectCoords[6] set act as doors or walls and set a wall
@@ -865,54 +863,54 @@ namespace ResidentEvilWindowsMobile
 						// no neighbour on that side.
 						if (this.objectCoords[j][6] != 0)
 						{
-							if (!this.objectList[(int)i].flipped)
+							if (!this.objectList[i].flipped)
 							{
-								if ((int)this.objectList[(int)i].tileX != 0)
+								if (this.objectList[i].tileX != 0)
 								{
-									num2 = 0;
-									while (num2 < (int)this.objectCoords[j][5])
+									dy = 0;
+									while (dy < this.objectCoords[j][5])
 									{
-										this.aStarData[(int)this.objectList[(int)i].tileX][(int)(this.objectList[(int)i].tileY + num2)] = (sbyte)((int)this.aStarData[(int)this.objectList[(int)i].tileX][(int)(this.objectList[(int)i].tileY + num2)] | 2);
-										num2++;
+										this.aStarData[this.objectList[i].tileX][this.objectList[i].tileY + dy] = (sbyte)(this.aStarData[this.objectList[i].tileX][this.objectList[i].tileY + dy] | 2);
+										dy++;
 									}
 								}
 							}
-							else if ((int)this.objectList[(int)i].tileY != 0)
+							else if (this.objectList[i].tileY != 0)
 							{
-								num2 = 0;
-								while (num2 < (int)this.objectCoords[j][5])
+								dx = 0;
+								while (dx < this.objectCoords[j][5])
 								{
-									this.aStarData[(int)(this.objectList[(int)i].tileX + num2)][(int)this.objectList[(int)i].tileY] = (sbyte)((int)this.aStarData[(int)(this.objectList[(int)i].tileX + num2)][(int)this.objectList[(int)i].tileY] | 1);
-									num2++;
+									this.aStarData[this.objectList[i].tileX + dx][this.objectList[i].tileY] = (sbyte)(this.aStarData[this.objectList[i].tileX + dx][this.objectList[i].tileY] | 1);
+									dx++;
 								}
 							}
 						}
-						else if (!this.objectList[(int)i].flipped)
+						else if (!this.objectList[i].flipped)
 						{
-							num2 = 0;
-							while (num2 < (int)this.objectCoords[j][4])
+							dx = 0;
+							while (dx < this.objectCoords[j][4])
 							{
-								num = 0;
-								while (num < (int)this.objectCoords[j][5])
+								dy = 0;
+								while (dy < this.objectCoords[j][5])
 								{
-									this.aStarData[(int)(this.objectList[(int)i].tileX + num2)][(int)(this.objectList[(int)i].tileY + num)] = (sbyte)((int)this.aStarData[(int)(this.objectList[(int)i].tileX + num2)][(int)(this.objectList[(int)i].tileY + num)] | 240);
-									num++;
+									this.aStarData[this.objectList[i].tileX + dx][this.objectList[i].tileY + dy] = (sbyte)(this.aStarData[this.objectList[i].tileX + dx][this.objectList[i].tileY + dy] | 240);
+									dy++;
 								}
-								num2++;
+								dx++;
 							}
 						}
 						else
 						{
-							num2 = 0;
-							while (num2 < (int)this.objectCoords[j][5])
+							dx = 0;
+							while (dx < this.objectCoords[j][5])
 							{
-								num = 0;
-								while (num < (int)this.objectCoords[j][4])
+								dy = 0;
+								while (dy < this.objectCoords[j][4])
 								{
-									this.aStarData[(int)(this.objectList[(int)i].tileX + num2)][(int)(this.objectList[(int)i].tileY + num)] = (sbyte)((int)this.aStarData[(int)(this.objectList[(int)i].tileX + num2)][(int)(this.objectList[(int)i].tileY + num)] | 240);
-									num++;
+									this.aStarData[this.objectList[i].tileX + dx][this.objectList[i].tileY + dy] = (sbyte)(this.aStarData[this.objectList[i].tileX + dx][this.objectList[i].tileY + dy] | 240);
+									dy++;
 								}
-								num2++;
+								dx++;
 							}
 						}
 					}
@@ -923,17 +921,17 @@ namespace ResidentEvilWindowsMobile
 			// coordinates.
 			if (this.curLevel == 0 && this.specialEventStatus == 3)
 			{
-				this.aStarData[15][28] = (sbyte)((int)this.aStarData[15][28] | 240);
-				this.aStarData[15][29] = (sbyte)((int)this.aStarData[15][29] | 240);
+				this.aStarData[15][28] = (sbyte)(this.aStarData[15][28] | 240);
+				this.aStarData[15][29] = (sbyte)(this.aStarData[15][29] | 240);
 			}
 			if (this.curLevel == 2)
 			{
 				i = 0;
 				while (i < 3)
 				{
-					for (j = 0; j < (int)this.mapHeight; j++)
+					for (j = 0; j < this.mapHeight; j++)
 					{
-						this.aStarData[i][j] = (sbyte)((int)this.aStarData[i][j] | 240);
+						this.aStarData[i][j] = (sbyte)(this.aStarData[i][j] | 240);
 					}
 					i++;
 				}
@@ -945,19 +943,19 @@ namespace ResidentEvilWindowsMobile
 				{
 					for (j = 14; j < 26; j++)
 					{
-						this.aStarData[i][j] = (sbyte)((int)this.aStarData[i][j] | 240);
+						this.aStarData[i][j] = (sbyte)(this.aStarData[i][j] | 240);
 					}
 					i++;
 				}
 				if (this.specialEventStatus == 3)
 				{
-					this.aStarData[44][43] = (sbyte)((int)this.aStarData[44][43] | 240);
+					this.aStarData[44][43] = (sbyte)(this.aStarData[44][43] | 240);
 				}
 			}
 			// In search state the player's own tile is marked occupied.
 			if (this.gameState == ResidentEvilWM.GAMESTATE_SEARCH)
 			{
-				this.aStarData[(int)this.player.unit.tileX][(int)this.player.unit.tileY] = (sbyte)((int)this.aStarData[(int)this.player.unit.tileX][(int)this.player.unit.tileY] | 240);
+				this.aStarData[this.player.unit.tileX][this.player.unit.tileY] = (sbyte)(this.aStarData[this.player.unit.tileX][this.player.unit.tileY] | 240);
 			}
 		}
 
@@ -1013,23 +1011,23 @@ namespace ResidentEvilWindowsMobile
 			switch (dir)
 			{
 			case 1:
-				if (x == (int)(this.mapWidth - 1))
+				if (x == this.mapWidth - 1)
 				{
 					return false;
 				}
-				if (((int)this.aStarData[x + 1][y] & 240) != 0)
+				if ((this.aStarData[x + 1][y] & 240) != 0)
 				{
 					return false;
 				}
-				if (((int)this.aStarData[x][y] & 8) != 0)
+				if ((this.aStarData[x][y] & 8) != 0)
 				{
 					return false;
 				}
-				if (((int)this.aStarData[x + 1][y] & 2) != 0)
+				if ((this.aStarData[x + 1][y] & 2) != 0)
 				{
 					return false;
 				}
-				if (zoneBounds && (int)this.curZone != (int)this.zoneData[x + 1][y])
+				if (zoneBounds && this.curZone != this.zoneData[x + 1][y])
 				{
 					return false;
 				}
@@ -1039,19 +1037,19 @@ namespace ResidentEvilWindowsMobile
 				{
 					return false;
 				}
-				if (((int)this.aStarData[x][y - 1] & 240) != 0)
+				if ((this.aStarData[x][y - 1] & 240) != 0)
 				{
 					return false;
 				}
-				if (((int)this.aStarData[x][y] & 1) != 0)
+				if ((this.aStarData[x][y] & 1) != 0)
 				{
 					return false;
 				}
-				if (((int)this.aStarData[x][y - 1] & 4) != 0)
+				if ((this.aStarData[x][y - 1] & 4) != 0)
 				{
 					return false;
 				}
-				if (zoneBounds && (int)this.curZone != (int)this.zoneData[x][y - 1])
+				if (zoneBounds && this.curZone != this.zoneData[x][y - 1])
 				{
 					return false;
 				}
@@ -1061,41 +1059,41 @@ namespace ResidentEvilWindowsMobile
 				{
 					return false;
 				}
-				if (((int)this.aStarData[x - 1][y] & 240) != 0)
+				if ((this.aStarData[x - 1][y] & 240) != 0)
 				{
 					return false;
 				}
-				if (((int)this.aStarData[x][y] & 2) != 0)
+				if ((this.aStarData[x][y] & 2) != 0)
 				{
 					return false;
 				}
-				if (((int)this.aStarData[x - 1][y] & 8) != 0)
+				if ((this.aStarData[x - 1][y] & 8) != 0)
 				{
 					return false;
 				}
-				if (zoneBounds && (int)this.curZone != (int)this.zoneData[x - 1][y])
+				if (zoneBounds && this.curZone != this.zoneData[x - 1][y])
 				{
 					return false;
 				}
 				break;
 			case 7:
-				if (y == (int)(this.mapHeight - 1))
+				if (y == this.mapHeight - 1)
 				{
 					return false;
 				}
-				if (((int)this.aStarData[x][y + 1] & 240) != 0)
+				if ((this.aStarData[x][y + 1] & 240) != 0)
 				{
 					return false;
 				}
-				if (((int)this.aStarData[x][y] & 4) != 0)
+				if ((this.aStarData[x][y] & 4) != 0)
 				{
 					return false;
 				}
-				if (((int)this.aStarData[x][y + 1] & 1) != 0)
+				if ((this.aStarData[x][y + 1] & 1) != 0)
 				{
 					return false;
 				}
-				if (zoneBounds && (int)this.curZone != (int)this.zoneData[x][y + 1])
+				if (zoneBounds && this.curZone != this.zoneData[x][y + 1])
 				{
 					return false;
 				}
@@ -1112,98 +1110,98 @@ namespace ResidentEvilWindowsMobile
 		/// </summary>
 		private void doAStar(sbyte sx, sbyte sy, sbyte ex, sbyte ey)
 		{
-			AStarNode aStarNode = null;
-			AStarNode aStarNode2 = null;
-			AStarNode aStarNode5;
-			AStarNode aStarNode6;
+			AStarNode openList = null;
+			AStarNode closedList = null;
+			AStarNode scan;
+			AStarNode current;
 			int i = 0;
-			AStarNode aStarNode3 = this.aStarNodes[i++];
-			aStarNode3.x = sx;
-			aStarNode3.y = sy;
-			aStarNode3.g = 0;
-			aStarNode3.h = (sbyte)(Math.Abs((int)(aStarNode3.x - ex)) + Math.Abs((int)(aStarNode3.y - ey)));
-			aStarNode3.next = null;
-			aStarNode3.parent = null;
-			AStarNode aStarNode4 = aStarNode3;
+			AStarNode node = this.aStarNodes[i++];
+			node.x = sx;
+			node.y = sy;
+			node.g = 0;
+			node.h = (sbyte)(Math.Abs(node.x - ex) + Math.Abs(node.y - ey));
+			node.next = null;
+			node.parent = null;
+			AStarNode best = node;
 			if (sx == ex && sy == ey)
 			{
-				this.aStarNextNode = aStarNode3;
+				this.aStarNextNode = node;
 				return;
 			}
-			sbyte b = this.aStarData[(int)sx][(int)sy];
-			sbyte b2 = this.aStarData[(int)ex][(int)ey];
+			sbyte startCell = this.aStarData[sx][sy];
+			sbyte endCell = this.aStarData[ex][ey];
 			// The start and end tiles lose their occupant bits (the high nibble) for the search,
 			// so the unit standing there or the target's own occupant never blocks the path. Both
 			// values are put back before returning.
-			this.aStarData[(int)sx][(int)sy] &= 15;
-			this.aStarData[(int)ex][(int)ey] &= 15;
-			aStarNode = this.aStarAddNode(aStarNode, aStarNode3);
+			this.aStarData[sx][sy] &= 15;
+			this.aStarData[ex][ey] &= 15;
+			openList = this.aStarAddNode(openList, node);
 			for (;;)
 			{
 				// The open list is unsorted, so each step scans the whole list for the lowest g+h.
 				// A tie keeps the earlier node, which is the one added most recently.
-				aStarNode5 = aStarNode;
-				aStarNode6 = aStarNode5;
-				if (aStarNode5 == null)
+				scan = openList;
+				current = scan;
+				if (scan == null)
 				{
 					break;
 				}
-				while (aStarNode5.next != null)
+				while (scan.next != null)
 				{
-					aStarNode5 = aStarNode5.next;
-					if (aStarNode5.g + aStarNode5.h < aStarNode6.g + aStarNode6.h)
+					scan = scan.next;
+					if (scan.g + scan.h < current.g + current.h)
 					{
-						aStarNode6 = aStarNode5;
+						current = scan;
 					}
 				}
-				// aStarNode4 tracks the node nearest the goal by h. An unreachable goal still
+				// best tracks the node nearest the goal by h. An unreachable goal still
 				// yields a path toward the closest tile reached.
-				if (aStarNode6.h < aStarNode4.h)
+				if (current.h < best.h)
 				{
-					aStarNode4 = aStarNode6;
+					best = current;
 				}
-				if (aStarNode4.h == 0)
+				if (best.h == 0)
 				{
 					break;
 				}
 				// neighbors[] is ordered to match aStarCoords: up (dir 3), left (5), down (7),
 				// right (1), and the searches here ignore zone bounds.
-				this.neighbors[0] = this.adjacentTileReachable((int)aStarNode6.x, (int)aStarNode6.y, 3, false);
-				this.neighbors[1] = this.adjacentTileReachable((int)aStarNode6.x, (int)aStarNode6.y, 5, false);
-				this.neighbors[2] = this.adjacentTileReachable((int)aStarNode6.x, (int)aStarNode6.y, 7, false);
-				this.neighbors[3] = this.adjacentTileReachable((int)aStarNode6.x, (int)aStarNode6.y, 1, false);
+				this.neighbors[0] = this.adjacentTileReachable(current.x, current.y, 3, false);
+				this.neighbors[1] = this.adjacentTileReachable(current.x, current.y, 5, false);
+				this.neighbors[2] = this.adjacentTileReachable(current.x, current.y, 7, false);
+				this.neighbors[3] = this.adjacentTileReachable(current.x, current.y, 1, false);
 				// A neighbour already present on the open or closed list is skipped, and its g is
 				// never lowered. Paths are therefore not guaranteed shortest.
-				aStarNode5 = aStarNode;
-				while (aStarNode5 != null)
+				scan = openList;
+				while (scan != null)
 				{
 					for (int j = 0; j < 4; j++)
 					{
-						if (aStarNode5.x == aStarNode6.x + ResidentEvilWM.aStarCoords[j][0] && aStarNode5.y == aStarNode6.y + ResidentEvilWM.aStarCoords[j][1])
+						if (scan.x == current.x + ResidentEvilWM.aStarCoords[j][0] && scan.y == current.y + ResidentEvilWM.aStarCoords[j][1])
 						{
 							this.neighbors[j] = false;
 						}
 					}
-					aStarNode5 = aStarNode5.next;
+					scan = scan.next;
 				}
-				aStarNode5 = aStarNode2;
-				while (aStarNode5 != null)
+				scan = closedList;
+				while (scan != null)
 				{
 					for (int k = 0; k < 4; k++)
 					{
-						if (aStarNode5.x == aStarNode6.x + ResidentEvilWM.aStarCoords[k][0] && aStarNode5.y == aStarNode6.y + ResidentEvilWM.aStarCoords[k][1])
+						if (scan.x == current.x + ResidentEvilWM.aStarCoords[k][0] && scan.y == current.y + ResidentEvilWM.aStarCoords[k][1])
 						{
 							this.neighbors[k] = false;
 						}
 					}
-					aStarNode5 = aStarNode5.next;
+					scan = scan.next;
 				}
 				// A random starting direction varies the order in which equal-cost tiles are
 				// queued, so units do not always bend the same way.
-				int num = this.getRandom() % 4;
+				int dir = this.getRandom() % 4;
 				for (int k = 0; k < 4; k++)
 				{
-					if (this.neighbors[num])
+					if (this.neighbors[dir])
 					{
 						// Node pool exhausted. Both this inner break and the outer one below stop
 						// the search early.
@@ -1211,19 +1209,19 @@ namespace ResidentEvilWindowsMobile
 						{
 							break;
 						}
-						aStarNode3 = this.aStarNodes[i++];
-						aStarNode3.x = (sbyte)(aStarNode6.x + ResidentEvilWM.aStarCoords[num][0]);
-						aStarNode3.y = (sbyte)(aStarNode6.y + ResidentEvilWM.aStarCoords[num][1]);
-						aStarNode3.g = (sbyte)(aStarNode6.g + 1);
-						aStarNode3.h = (sbyte)(Math.Abs((int)(aStarNode3.x - ex)) + Math.Abs((int)(aStarNode3.y - ey)));
-						aStarNode3.next = null;
-						aStarNode3.parent = aStarNode6;
-						aStarNode = this.aStarAddNode(aStarNode, aStarNode3);
+						node = this.aStarNodes[i++];
+						node.x = (sbyte)(current.x + ResidentEvilWM.aStarCoords[dir][0]);
+						node.y = (sbyte)(current.y + ResidentEvilWM.aStarCoords[dir][1]);
+						node.g = (sbyte)(current.g + 1);
+						node.h = (sbyte)(Math.Abs(node.x - ex) + Math.Abs(node.y - ey));
+						node.next = null;
+						node.parent = current;
+						openList = this.aStarAddNode(openList, node);
 					}
-					num = (num + 1) % 4;
+					dir = (dir + 1) % 4;
 				}
-				aStarNode = this.aStarRemoveNode(aStarNode, aStarNode6);
-				aStarNode2 = this.aStarAddNode(aStarNode2, aStarNode6);
+				openList = this.aStarRemoveNode(openList, current);
+				closedList = this.aStarAddNode(closedList, current);
 				if (i == 150)
 				{
 					break;
@@ -1232,18 +1230,18 @@ namespace ResidentEvilWindowsMobile
 			// The parent chain is reversed into a forward list through next, so the head is the
 			// start and head.next is the first move. This overwrites next, so the open and closed
 			// lists are no longer valid afterwards.
-			aStarNode5 = null;
-			while (aStarNode4 != null)
+			scan = null;
+			while (best != null)
 			{
-				aStarNode4.next = aStarNode5;
-				aStarNode5 = aStarNode4;
-				aStarNode4 = aStarNode4.parent;
+				best.next = scan;
+				scan = best;
+				best = best.parent;
 			}
-			this.aStarData[(int)sx][(int)sy] = b;
-			this.aStarData[(int)ex][(int)ey] = b2;
+			this.aStarData[sx][sy] = startCell;
+			this.aStarData[ex][ey] = endCell;
 			// When the best node is the start (no reachable neighbour), the start node itself is
 			// returned, so callers always get a node.
-			this.aStarNextNode = (aStarNode5.next != null) ? aStarNode5.next : aStarNode5;
+			this.aStarNextNode = (scan.next != null) ? scan.next : scan;
 		}
 
 		/// <summary>
@@ -1251,11 +1249,11 @@ namespace ResidentEvilWindowsMobile
 		/// </summary>
 		private void setUnitDirOn(Unit curUnit, int x, int y)
 		{
-			int num = (int)curUnit.tileX - x;
-			int num2 = (int)curUnit.tileY - y;
-			if (Math.Abs(num2) > Math.Abs(num))
+			int dx = curUnit.tileX - x;
+			int dy = curUnit.tileY - y;
+			if (Math.Abs(dy) > Math.Abs(dx))
 			{
-				if (num2 > 0)
+				if (dy > 0)
 				{
 					this.setDir(curUnit, 3);
 					return;
@@ -1265,7 +1263,7 @@ namespace ResidentEvilWindowsMobile
 			}
 			else
 			{
-				if (num > 0)
+				if (dx > 0)
 				{
 					this.setDir(curUnit, 5);
 					return;
@@ -1281,18 +1279,18 @@ namespace ResidentEvilWindowsMobile
 		/// </summary>
 		private void moveUnitTo(Unit curUnit, int x, int y)
 		{
-			if ((int)curUnit.tileX == x && (int)curUnit.tileY == y)
+			if (curUnit.tileX == x && curUnit.tileY == y)
 			{
 				return;
 			}
-			if ((int)curUnit.moveX >= 0 && (int)curUnit.moveY >= 0)
+			if (curUnit.moveX >= 0 && curUnit.moveY >= 0)
 			{
 				return;
 			}
 			curUnit.moveX = (sbyte)x;
 			curUnit.moveY = (sbyte)y;
 			this.doAStar(curUnit.tileX, curUnit.tileY, curUnit.moveX, curUnit.moveY);
-			this.setUnitDirOn(curUnit, (int)this.aStarNextNode.x, (int)this.aStarNextNode.y);
+			this.setUnitDirOn(curUnit, this.aStarNextNode.x, this.aStarNextNode.y);
 			this.setAnim(curUnit, 1);
 		}
 	}

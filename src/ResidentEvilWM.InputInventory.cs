@@ -774,7 +774,7 @@ namespace ResidentEvilWindowsMobile {
 
 				// The title screen advances on select or after 5 seconds.
 				if (selectPressed || curTime - lastAnimTime > 5000) {
-					initLoop(1, 129);
+					initLoop(RE_LOOP_MENU, GAMESTATE_MENU);
 					return true;
 				}
 				break;

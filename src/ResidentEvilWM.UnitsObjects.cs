@@ -10,7 +10,7 @@ namespace ResidentEvilWindowsMobile {
 			Unit unit;
 			// The path search is set up once per tick, before any unit calls doAStar.
 			aStarSetup();
-			for (int i = 0; i < 32; i++) {
+			for (int i = 0; i < TOTAL_UNITS; i++) {
 				// A unit is processed only while it is in use, its anim is not 3 or 4, and it is
 				// in the current zone, unless isUnitSpecial lets it act outside that zone.
 				if (unitList[i].inUse && unitList[i].anim != 3 && unitList[i].anim != 4 && (curZone == zoneData[(int)unitList[i].tileX][(int)unitList[i].tileY] || isUnitSpecial(unitList[i]))) {
@@ -183,7 +183,7 @@ namespace ResidentEvilWindowsMobile {
 		}
 
 		private int getUnitAtTile(int tileX, int tileY) {
-			for (int i = 0; i < 32; i++) {
+			for (int i = 0; i < TOTAL_UNITS; i++) {
 				// Units whose unitInfo first entry is 0 never occupy a tile for this lookup.
 				if (unitList[i].inUse && unitList[i].anim != 3 && unitList[i].anim != 4 && unitInfo[(int)unitList[i].type][0] != 0) {
 					if ((int)unitList[i].tileX == tileX && (int)unitList[i].tileY == tileY) {
