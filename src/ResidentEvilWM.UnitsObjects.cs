@@ -13,7 +13,7 @@ namespace ResidentEvilWindowsMobile {
 			for (int i = 0; i < TOTAL_UNITS; i++) {
 				// A unit is processed only while it is in use, its anim is not 3 or 4, and it is
 				// in the current zone, unless isUnitSpecial lets it act outside that zone.
-				if (unitList[i].inUse && unitList[i].anim != 3 && unitList[i].anim != 4 && (curZone == zoneData[(int)unitList[i].tileX][(int)unitList[i].tileY] || isUnitSpecial(unitList[i]))) {
+				if (unitList[i].inUse && unitList[i].anim != 3 && unitList[i].anim != 4 && (curZone == zoneData[unitList[i].tileX][unitList[i].tileY] || isUnitSpecial(unitList[i]))) {
 					unit = unitList[i];
 					switch (unit.type) {
 					case 7:
@@ -34,13 +34,13 @@ namespace ResidentEvilWindowsMobile {
 							continue;
 						}
 						setAnim(unit, 5);
-						queueMedia(3);
+						queueMedia(MEDIA_BOSS1);
 						continue;
 					case 10:
 						// Type 10 acts only while specialEventStatus is neither 0 nor 1, and not
 						// while it is already in anim 5.
 						if (specialEventStatus != 0 && specialEventStatus != 1 && unit.anim != 5) {
-							if ((Math.Abs((int)(unit.tileX - player.unit.tileX)) <= 1 && (int)unit.tileY == (int)player.unit.tileY) || (Math.Abs((int)(unit.tileY - player.unit.tileY)) <= 1 && (int)unit.tileX == (int)player.unit.tileX)) {
+							if ((Math.Abs(unit.tileX - player.unit.tileX) <= 1 && unit.tileY == player.unit.tileY) || (Math.Abs(unit.tileY - player.unit.tileY) <= 1 && unit.tileX == player.unit.tileX)) {
 								setAnim(unit, 0);
 								unit.lastAttackTime = curTime;
 							} else if (unit.anim == 12 || unit.anim == 13) {
@@ -52,8 +52,8 @@ namespace ResidentEvilWindowsMobile {
 								}
 							}
 							if (unit.anim == 0) {
-								setUnitDirOn(unit, (int)player.unit.tileX, (int)player.unit.tileY);
-								if ((Math.Abs((int)(unit.tileX - player.unit.tileX)) <= 1 && (int)unit.tileY == (int)player.unit.tileY) || (Math.Abs((int)(unit.tileY - player.unit.tileY)) <= 1 && (int)unit.tileX == (int)player.unit.tileX)) {
+								setUnitDirOn(unit, player.unit.tileX, player.unit.tileY);
+								if ((Math.Abs(unit.tileX - player.unit.tileX) <= 1 && unit.tileY == player.unit.tileY) || (Math.Abs(unit.tileY - player.unit.tileY) <= 1 && unit.tileX == player.unit.tileX)) {
 									// A move target of -1 means no target. The newAnimCycle block
 									// below then skips pathing for this unit.
 									unit.moveX = -1;
@@ -106,9 +106,9 @@ namespace ResidentEvilWindowsMobile {
 						case 13:
 							// Type 13 hits the player for 8 when it shares the player's tile.
 							// Otherwise it heads for that tile.
-							if ((int)unit.tileX == (int)player.unit.tileX && (int)unit.tileY == (int)player.unit.tileY) {
+							if (unit.tileX == player.unit.tileX && unit.tileY == player.unit.tileY) {
 								setAnim(unit, 8);
-								initFeedbackOnTile(0, (int)player.unit.tileX, (int)player.unit.tileY, 18, -16);
+								initFeedbackOnTile(0, player.unit.tileX, player.unit.tileY, 18, -16);
 								adjustHealth(player.unit, -8);
 								continue;
 							}
@@ -119,12 +119,12 @@ namespace ResidentEvilWindowsMobile {
 						if (chasePlayer) {
 							// This test means the unit is beside the player in one of four
 							// directions. Diagonals do not count.
-							if ((Math.Abs((int)(unit.tileX - player.unit.tileX)) <= 1 && (int)unit.tileY == (int)player.unit.tileY) || (Math.Abs((int)(unit.tileY - player.unit.tileY)) <= 1 && (int)unit.tileX == (int)player.unit.tileX)) {
+							if ((Math.Abs(unit.tileX - player.unit.tileX) <= 1 && unit.tileY == player.unit.tileY) || (Math.Abs(unit.tileY - player.unit.tileY) <= 1 && unit.tileX == player.unit.tileX)) {
 								// An attack needs more than 2000 ms since the last one and a
 								// living player. Otherwise the unit steps sideways so it does not
 								// sit on the player.
 								if (curTime - unit.lastAttackTime > 2000L && player.unit.curHealth > 0) {
-									setUnitDirOn(unit, (int)player.unit.tileX, (int)player.unit.tileY);
+									setUnitDirOn(unit, player.unit.tileX, player.unit.tileY);
 									setAnim(unit, 5);
 									continue;
 								}
@@ -146,9 +146,9 @@ namespace ResidentEvilWindowsMobile {
 										unit.moveX -= 1;
 									} else if (reachableDir1) {
 										unit.moveX += 1;
-									} else if (reachableDir3 && (int)player.unit.tileY > (int)unit.tileY) {
+									} else if (reachableDir3 && player.unit.tileY > unit.tileY) {
 										unit.moveY -= 1;
-									} else if (reachableDir7 && (int)player.unit.tileY < (int)unit.tileY) {
+									} else if (reachableDir7 && player.unit.tileY < unit.tileY) {
 										unit.moveY += 1;
 									} else if (reachableDir3) {
 										unit.moveY -= 1;
@@ -161,9 +161,9 @@ namespace ResidentEvilWindowsMobile {
 									unit.moveY -= 1;
 								} else if (reachableDir7) {
 									unit.moveY += 1;
-								} else if (reachableDir5 && (int)player.unit.tileX > (int)unit.tileX) {
+								} else if (reachableDir5 && player.unit.tileX > unit.tileX) {
 									unit.moveX -= 1;
-								} else if (reachableDir1 && (int)player.unit.tileX < (int)unit.tileX) {
+								} else if (reachableDir1 && player.unit.tileX < unit.tileX) {
 									unit.moveX += 1;
 								} else if (reachableDir5) {
 									unit.moveX -= 1;
@@ -176,7 +176,7 @@ namespace ResidentEvilWindowsMobile {
 							}
 						}
 						doAStar(unit.tileX, unit.tileY, unit.moveX, unit.moveY);
-						setUnitDirOn(unit, (int)aStarNextNode.x, (int)aStarNextNode.y);
+						setUnitDirOn(unit, aStarNextNode.x, aStarNextNode.y);
 					}
 				}
 			}
@@ -185,13 +185,13 @@ namespace ResidentEvilWindowsMobile {
 		private int getUnitAtTile(int tileX, int tileY) {
 			for (int i = 0; i < TOTAL_UNITS; i++) {
 				// Units whose unitInfo first entry is 0 never occupy a tile for this lookup.
-				if (unitList[i].inUse && unitList[i].anim != 3 && unitList[i].anim != 4 && unitInfo[(int)unitList[i].type][0] != 0) {
-					if ((int)unitList[i].tileX == tileX && (int)unitList[i].tileY == tileY) {
+				if (unitList[i].inUse && unitList[i].anim != 3 && unitList[i].anim != 4 && unitInfo[unitList[i].type][0] != 0) {
+					if (unitList[i].tileX == tileX && unitList[i].tileY == tileY) {
 						return i;
 					}
 					// A type 7 unit also covers a strip one tile wide and three tiles tall, from
 					// one tile above-left of its position.
-					if (unitList[i].type == 7 && pointIntersect(tileX, tileY, (int)unitList[i].tileX - 1, (int)unitList[i].tileY - 1, 1, 3)) {
+					if (unitList[i].type == 7 && pointIntersect(tileX, tileY, unitList[i].tileX - 1, unitList[i].tileY - 1, 1, 3)) {
 						return i;
 					}
 				}
@@ -201,9 +201,9 @@ namespace ResidentEvilWindowsMobile {
 		}
 
 		private int getObjectAtTile(int tileX, int tileY, int dir) {
-			for (int i = 0; i < (int)numObjects; i++) {
+			for (int i = 0; i < numObjects; i++) {
 				if (objectList[i].visible) {
-					int type = (int)objectList[i].type;
+					int type = objectList[i].type;
 					// When objectCoords entry 6 is nonzero, the object counts only when seen from
 					// the given direction and orientation. Directions 3 and 5 test the tile one
 					// step further along.
@@ -211,25 +211,25 @@ namespace ResidentEvilWindowsMobile {
 						if (objectList[i].flipped) {
 							// On a flipped object the width and height from objectCoords entries 4
 							// and 5 are swapped.
-							if (pointIntersect(tileX, tileY, objectList[i].tileX, objectList[i].tileY, (int)objectCoords[type][5], (int)objectCoords[type][4])) {
+							if (pointIntersect(tileX, tileY, objectList[i].tileX, objectList[i].tileY, objectCoords[type][5], objectCoords[type][4])) {
 								return i;
 							}
-						} else if (pointIntersect(tileX, tileY, (int)objectList[i].tileX, (int)objectList[i].tileY, (int)objectCoords[type][4], (int)objectCoords[type][5])) {
+						} else if (pointIntersect(tileX, tileY, objectList[i].tileX, objectList[i].tileY, objectCoords[type][4], objectCoords[type][5])) {
 							return i;
 						}
 					} else if (dir == 1) {
-						if (!objectList[i].flipped && pointIntersect(tileX, tileY, objectList[i].tileX, objectList[i].tileY, (int)objectCoords[type][4], (int)objectCoords[type][5])) {
+						if (!objectList[i].flipped && pointIntersect(tileX, tileY, objectList[i].tileX, objectList[i].tileY, objectCoords[type][4], objectCoords[type][5])) {
 							return i;
 						}
 					} else if (dir == 7) {
-						if (objectList[i].flipped && pointIntersect(tileX, tileY, objectList[i].tileX, objectList[i].tileY, (int)objectCoords[type][5], (int)objectCoords[type][4])) {
+						if (objectList[i].flipped && pointIntersect(tileX, tileY, objectList[i].tileX, objectList[i].tileY, objectCoords[type][5], objectCoords[type][4])) {
 							return i;
 						}
 					} else if (dir == 3) {
-						if (objectList[i].flipped && pointIntersect(tileX, tileY + 1, objectList[i].tileX, objectList[i].tileY, (int)objectCoords[type][5], (int)objectCoords[type][4])) {
+						if (objectList[i].flipped && pointIntersect(tileX, tileY + 1, objectList[i].tileX, objectList[i].tileY, objectCoords[type][5], objectCoords[type][4])) {
 							return i;
 						}
-					} else if  (dir == 5 && !objectList[i].flipped && pointIntersect(tileX + 1, tileY, objectList[i].tileX, objectList[i].tileY, (int)objectCoords[type][4], (int)objectCoords[type][5])) {
+					} else if (dir == 5 && !objectList[i].flipped && pointIntersect(tileX + 1, tileY, objectList[i].tileX, objectList[i].tileY, objectCoords[type][4], objectCoords[type][5])) {
 						return i;
 					}
 				}
@@ -272,50 +272,50 @@ namespace ResidentEvilWindowsMobile {
 			}
 		}
 
-		private void enableObject(int Object) {
-			if (Object < 0 || Object >= (int)numObjects) {
+		private void enableObject(int obj) {
+			if (obj < 0 || obj >= numObjects) {
 				return;
 			}
-			objectList[Object].visible = true;
+			objectList[obj].visible = true;
 			// Objects whose entry 6 is 1 are part of the back buffer, so showing or hiding them
 			// forces a redraw.
-			if (objectCoords[(int)objectList[Object].type][6] == 1) {
+			if (objectCoords[objectList[obj].type][6] == 1) {
 				refreshBackBuffer = true;
 			}
 		}
 
-		private void disableObject(int Object) {
-			if (Object < 0 || Object >= (int)numObjects) {
+		private void disableObject(int obj) {
+			if (obj < 0 || obj >= numObjects) {
 				return;
 			}
-			objectList[Object].visible = false;
-			if (objectCoords[(int)objectList[Object].type][6] == 1) {
+			objectList[obj].visible = false;
+			if (objectCoords[objectList[obj].type][6] == 1) {
 				refreshBackBuffer = true;
 			}
 		}
 
-		private void enableDoodad(int Object, int doodad) {
-			if (Object < 0 || Object >= (int)numObjects) {
+		private void enableDoodad(int obj, int doodad) {
+			if (obj < 0 || obj >= numObjects) {
 				return;
 			}
-			if (doodad < 0 || doodad >= (int)objectList[Object].numDoodads) {
+			if (doodad < 0 || doodad >= objectList[obj].numDoodads) {
 				return;
 			}
-			objectList[Object].doodads[doodad].visible = true;
-			if (objectCoords[(int)objectList[Object].type][6] == 1) {
+			objectList[obj].doodads[doodad].visible = true;
+			if (objectCoords[objectList[obj].type][6] == 1) {
 				refreshBackBuffer = true;
 			}
 		}
 
-		private void disableDoodad(int Object, int doodad) {
-			if (Object < 0 || Object >= (int)numObjects) {
+		private void disableDoodad(int obj, int doodad) {
+			if (obj < 0 || obj >= numObjects) {
 				return;
 			}
-			if (doodad < 0 || doodad >= (int)objectList[Object].numDoodads) {
+			if (doodad < 0 || doodad >= objectList[obj].numDoodads) {
 				return;
 			}
-			objectList[Object].doodads[doodad].visible = false;
-			if (objectCoords[(int)objectList[Object].type][6] == 1) {
+			objectList[obj].doodads[doodad].visible = false;
+			if (objectCoords[objectList[obj].type][6] == 1) {
 				refreshBackBuffer = true;
 			}
 		}
@@ -329,7 +329,7 @@ namespace ResidentEvilWindowsMobile {
 				specialEventStatus = 2;
 				specialEventIndex = 0;
 				if (!runMode) {
-					queueMedia(2);
+					queueMedia(MEDIA_INTRO);
 				}
 				return;
 			}
