@@ -10,7 +10,7 @@ namespace ResidentEvilWindowsMobile {
 		private bool checkGameState() {
 			// Several keys count as "select" so confirm works from any of them; key 20 alone is
 			// "back".
-			bool selectPressed = isKeyPressed(13) || isKeyPressed(18) || isKeyPressed(19) || isKeyPressed(2) || isKeyPressed(4);
+			bool selectPressed = isKeyPressed(13) || isKeyPressed(18) || isKeyPressed(AVK_SOFT2) || isKeyPressed(2) || isKeyPressed(4);
 			bool backPressed = isKeyPressed(20);
 			// Pause handling runs first so a pause prompt consumes the keys before any game state
 			// sees them.
@@ -25,7 +25,7 @@ namespace ResidentEvilWindowsMobile {
 			int dx = 0;
 			int dy = 0;
 			switch (curLoop) {
-			case 2:
+			case RE_LOOP_INTRO:
 				// While the hero is in animation 3 or 4, all gameplay input is ignored.
 				if (player.unit.anim == 3 || player.unit.anim == 4) {
 					return false;
@@ -38,7 +38,7 @@ namespace ResidentEvilWindowsMobile {
 							startDialogue(1, 0, itemScript, player.items[inventoryMap[itemSelection][0]].scriptIndex);
 						} else {
 							player.curItem = inventoryMap[itemSelection][0];
-							for (int k = 0; k < 7; k++) {
+							for (int k = 0; k < TOTAL_AMMO_TYPES; k++) {
 								if (player.curItem == weaponIndex[k]) {
 									changeWeapon(k);
 								}
@@ -208,12 +208,12 @@ namespace ResidentEvilWindowsMobile {
 						// The cursor is clamped to the inputLength characters of the code.
 						itemSelection = min(itemSelection + 1, inputLength - 1);
 					} else if (selectPressed) {
-						gameState = 384;
+						gameState = GAMESTATE_SEARCH;
 					}
 					break;
 				default:
 					switch (gameState) {
-					case 384:
+					case GAMESTATE_SEARCH:
 						// Special event status 0 or 1 blocks all movement input.
 						if (specialEventStatus == 0 || specialEventStatus == 1) {
 							return false;
@@ -268,7 +268,7 @@ namespace ResidentEvilWindowsMobile {
 							}
 						}
 						break;
-					case 900:
+					case GAMESTATE_FIGHT:
 						if (specialEventStatus == 0 || specialEventStatus == 1) {
 							return false;
 						}
@@ -456,7 +456,7 @@ namespace ResidentEvilWindowsMobile {
 
 									setAnim(player.unit, 5);
 									player.ammo[player.curWeapon]--;
-									gameState = 900;
+									gameState = GAMESTATE_FIGHT;
 								}
 							}
 
@@ -475,7 +475,7 @@ namespace ResidentEvilWindowsMobile {
 							} else if (isKeyPressed(6)) {
 								targetIndex = (targetIndex + 8) % 16;
 							} else if (selectPressed) {
-								gameState = 900;
+								gameState = GAMESTATE_FIGHT;
 								return false;
 							}
 
@@ -483,7 +483,7 @@ namespace ResidentEvilWindowsMobile {
 							// per 10 bursts.
 							if (curTime - lastAnimTime > 50) {
 								if (player.ammo[player.curWeapon] <= 0) {
-									gameState = 900;
+									gameState = GAMESTATE_FIGHT;
 									return false;
 								}
 
@@ -532,7 +532,7 @@ namespace ResidentEvilWindowsMobile {
 								player.ammo[player.curWeapon]--;
 								initFeedbackOnTile(13 + player.unit.dir, player.unit.tileX, player.unit.tileY, 0, 0);
 								setAnim(player.unit, 5);
-								gameState = 900;
+								gameState = GAMESTATE_FIGHT;
 							}
 
 							dx = targetX - player.unit.tileX;
@@ -648,7 +648,7 @@ namespace ResidentEvilWindowsMobile {
 
 								setAnim(player.unit, 5);
 								player.ammo[player.curWeapon]--;
-								gameState = 900;
+								gameState = GAMESTATE_FIGHT;
 								break;
 							}
 						}
@@ -658,7 +658,7 @@ namespace ResidentEvilWindowsMobile {
 				}
 
 				break;
-			case 1: {
+			case RE_LOOP_MENU: {
 				if (isKeyPressed(6)) {
 					if (menus[curMenu].numOptions == 1) {
 						// A single option menu is a scrolling text page; other menus move the
@@ -766,7 +766,7 @@ namespace ResidentEvilWindowsMobile {
 
 				break;
 			}
-			case 3:
+			case RE_LOOP_TITLE:
 				if (backPressed) {
 					exitApp(true);
 					return true;

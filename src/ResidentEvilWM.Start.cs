@@ -424,7 +424,7 @@ namespace ResidentEvilWindowsMobile {
 					pausePrompt = 0;
 					initLoop(RE_LOOP_MENU, GAMESTATE_MENU);
 					return true;
-				} else if (isKeyPressed(13) || isKeyPressed(18) || isKeyPressed(19) || isKeyPressed(2) || isKeyPressed(4)) {
+				} else if (isKeyPressed(13) || isKeyPressed(18) || isKeyPressed(AVK_SOFT2) || isKeyPressed(2) || isKeyPressed(4)) {
 					pausePrompt = 0;
 				}
 				return false;
