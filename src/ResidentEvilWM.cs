@@ -359,7 +359,7 @@ namespace ResidentEvilWindowsMobile
         private bool loadRawImage(int imageIndex, int resIndex)
         {
             string filename;
-            string fileFilename = "";
+            string flippedFilename = "";
 
             // Images are cached per index. A loaded slot is never reloaded until freeRawImage
             // clears it.
@@ -372,7 +372,7 @@ namespace ResidentEvilWindowsMobile
                 // Object images also load a pre-flipped copy into fIMGs so mirrored drawing needs
                 // only one blit.
                 filename = "o" + resIndex;
-                fileFilename = "flipped.o" + resIndex + "f";
+                flippedFilename = "flipped.o" + resIndex + "f";
             }
             else if (imageIndex >= USE_IMAGE_OBJECTS + OBJECTS_IMAGES && imageIndex < USE_IMAGE_OBJECTS + OBJECTS_IMAGES + TILE_IMAGES)
             {
@@ -404,7 +404,7 @@ namespace ResidentEvilWindowsMobile
                     IMGs[imageIndex] = new Bitmap(file);
 
                     file =
-                    this.GetType().Assembly.GetManifestResourceStream("ResidentEvilWindowsMobile.images." + fileFilename + ".png");
+                    this.GetType().Assembly.GetManifestResourceStream("ResidentEvilWindowsMobile.images." + flippedFilename + ".png");
                     fIMGs[imageIndex] = new Bitmap(file);
                 }
                 else
@@ -476,7 +476,7 @@ namespace ResidentEvilWindowsMobile
 
                 // The back buffer is larger than the screen by 180 by 90, so culling uses that
                 // wider area.
-                if (!rectIntersect(x, y, w, h, 0, 0, (int)screenWidth + 180, (int)screenHeight + 90))
+                if (!rectIntersect(x, y, w, h, 0, 0, screenWidth + 180, screenHeight + 90))
                 {
                     return;
                 }
@@ -485,7 +485,7 @@ namespace ResidentEvilWindowsMobile
             {
                 use_graphics = graphics;
 
-                if (!rectIntersect(x, y, w, h, 0, 0, (int)screenWidth, (int)screenHeight))
+                if (!rectIntersect(x, y, w, h, 0, 0, screenWidth, screenHeight))
                 {
                     return;
                 }
@@ -563,7 +563,7 @@ namespace ResidentEvilWindowsMobile
         }
         private int drawChar(char letter, int x, int y, int font, int flags)
         {
-            int i, xx;
+            int i, kerning;
             int w = 0;
 
             if (fontType[font] == FONT_STD)
@@ -592,35 +592,35 @@ namespace ResidentEvilWindowsMobile
                 {
                     // In big font the high nibble is a left bearing subtracted from each run, and
                     // the low nibble is the advance width.
-                    xx = (fontLib[pchr + 1] >> 4) & 15;
+                    kerning = (fontLib[pchr + 1] >> 4) & 15;
                     w = fontLib[pchr + 1] & 15;	// BF characters include kerning data to make spacing look nice
                 }
                 else
                 {
-                    xx = 0;
+                    kerning = 0;
                     w = fontWidth[font];
                 }
                 for (i = 0; i < fontLib[pchr]; i++)	// go thourgh all lines to build chars
                 {
                     int pcharset = pchr + 2 + i * 2;
-                    int wp, wq;
+                    int drawX, drawY;
                     // Each glyph record is a list of rectangles. The high nibbles hold the
                     // position, the low nibbles the size, and each one is filled with the current
                     // colour.
                     int xp = (fontLib[pcharset] & 15);	// treadthe 4 bits chars data
                     int yp = (fontLib[pcharset + 1] & 15);
                     if ((flags & RE_DRAWTEXT_FLIP) != 0)	// depending on modifier, change the rendering
-                        wp = fontWidth[font] - ((fontLib[pcharset] >> 4) & 15) - xp + x;	// and for it font width, since there are chars to the left
+                        drawX = fontWidth[font] - ((fontLib[pcharset] >> 4) & 15) - xp + x;	// and for it font width, since there are chars to the left
                     else
-                        wp = ((fontLib[pcharset] >> 4) & 15) + x;	// as we are advancing from left to right, we just add origin x
+                        drawX = ((fontLib[pcharset] >> 4) & 15) + x;	// as we are advancing from left to right, we just add origin x
 
                     if ((flags & RE_DRAWTEXT_UPSIDEDOWN) != 0)	// same here for upside down fonts
-                        wq = fontHeight[font] - ((fontLib[pcharset + 1] >> 4) & 15) - yp + y;
+                        drawY = fontHeight[font] - ((fontLib[pcharset + 1] >> 4) & 15) - yp + y;
                     else
-                        wq = ((fontLib[pcharset + 1] >> 4) & 15) + y;
+                        drawY = ((fontLib[pcharset + 1] >> 4) & 15) + y;
 
-                    wp -= xx;	// the kerning in BF chars
-                    fillRect(wp, wq, xp, yp);
+                    drawX -= kerning;	// the kerning in BF chars
+                    fillRect(drawX, drawY, xp, yp);
                 }
                 // Space has no rectangles, so its width comes from fontSpaceW.
                 if (letter == 0)
@@ -631,11 +631,11 @@ namespace ResidentEvilWindowsMobile
                 // Raw-file fonts are an 8-column bitmap grid. Characters above the backquote shift
                 // by 64, folding lowercase onto uppercase cells.
                 letter = (char)(letter - ((letter > '`') ? 64 : 32));
-                int wu = letter / 8;
-                int wr = letter - (wu * 8);
-                wr *= fontWidth[font];
-                wu *= fontHeight[font];
-                drawImage((int)fontSource[font], x, y, (int)fontWidth[font], (int)fontHeight[font], wr, wu, 0);
+                int srcY = letter / 8;
+                int srcX = letter - (srcY * 8);
+                srcX *= fontWidth[font];
+                srcY *= fontHeight[font];
+                drawImage(fontSource[font], x, y, fontWidth[font], fontHeight[font], srcX, srcY, 0);
 
                 w = fontWidth[font];
             }
@@ -716,8 +716,7 @@ namespace ResidentEvilWindowsMobile
 
         private int drawString(string str, int x, int y, int font, int flags)
         {
-            char[] buff = str.ToCharArray();
-            return this.drawString(buff, x, y, font, flags);
+            return this.drawString(str.ToCharArray(), x, y, font, flags);
         }
 
         private int drawText(string str, int start, int x, int y, int left, int top, int right, int bottom, int font, int flags)
@@ -727,7 +726,7 @@ namespace ResidentEvilWindowsMobile
 
         private int drawText(char[] str, int start, int x, int y, int left, int top, int right, int bottom, int font, int flags)	// completelly forzed to
         {																							// work as DrawText
-            int posx, lineBreak, lastBreak, j, i;
+            int posY, lineBreak, lastBreak, j, i;
             char letter;
             bool areaHit;
             int tmpClipX, tmpClipY, tmpClipWidth, tmpClipHeight;
@@ -740,7 +739,7 @@ namespace ResidentEvilWindowsMobile
             tmpClipHeight = (int)graphics.Clip.GetBounds(graphics).Height;
             this.setClip(left, top, right - left, bottom - top);	// text area
 
-            posx = y;	// lineBreak is a position inside str, lastBreak too. lastBreak = index of chars since the last separator (space)
+            posY = y;	// lineBreak is a position inside str, lastBreak too. lastBreak = index of chars since the last separator (space)
 
             lastBreak = 0;	// this in turn, are to solve the fixed width issue we have with the fonts, so no space-only word is breaked down...
 
@@ -769,16 +768,16 @@ namespace ResidentEvilWindowsMobile
                             lineBreak = lastBreak;	// lastBreak is not ignored anymore because a test to linebreak = 0 that sets it with the linebreak char position
                         // Only lines that overlap the box vertically are drawn. Lines outside it
                         // are still measured so the returned height stays correct.
-                        if (posx < bottom && posx + fontHeight[font] >= top && lastBreak != 0)	// tested o check if its inside the texting area
+                        if (posY < bottom && posY + fontHeight[font] >= top && lastBreak != 0)	// tested o check if its inside the texting area
                         {
                             if ((flags & RE_DRAWTEXT_NOTDRAW) == 0)
-                                drawStringLen(str, start, lineBreak, x, posx, font, flags);	// vertical aligned text and clipping still not supported..
+                                drawStringLen(str, start, lineBreak, x, posY, font, flags);	// vertical aligned text and clipping still not supported..
                         }
-                        else if (posx >= bottom && (flags & RE_DRAWTEXT_NOOVER) != 0)	// this aborts the rendering if flag is set and text goes beyond area limit
+                        else if (posY >= bottom && (flags & RE_DRAWTEXT_NOOVER) != 0)	// this aborts the rendering if flag is set and text goes beyond area limit
                         {
                             break;
                         }
-                        posx += fontHeight[font] + 1;
+                        posY += fontHeight[font] + 1;
                         // The following offsets are rebased past the consumed line and its
                         // separator, so j keeps pointing at the same character.
                         start += lineBreak + 1;
@@ -791,16 +790,16 @@ namespace ResidentEvilWindowsMobile
                             // otherwise, so it is emitted as its own line.
                             if (lastBreak > 0)
                             {
-                                if (posx < bottom && posx + fontHeight[font] >= top)
+                                if (posY < bottom && posY + fontHeight[font] >= top)
                                 {
                                     if ((flags & RE_DRAWTEXT_NOTDRAW) == 0)
-                                        drawStringLen(str, start, lastBreak, x, posx, font, flags);
+                                        drawStringLen(str, start, lastBreak, x, posY, font, flags);
                                 }
                                 start += lastBreak + 1;
                                 j -= lastBreak + 1;
                                 lineBreak = 0;
                                 lastBreak = 0;
-                                posx += fontHeight[font] + 1;
+                                posY += fontHeight[font] + 1;
                             }
                         }
                         if (letter != 0)
@@ -817,7 +816,7 @@ namespace ResidentEvilWindowsMobile
 
             this.setClip(tmpClipX, tmpClipY, tmpClipWidth, tmpClipHeight);
             // Returns the height used. Each line takes the font height plus one pixel.
-            return posx - y;
+            return posY - y;
         }
         private bool recordExist(string recordName)
         {
@@ -1274,11 +1273,10 @@ namespace ResidentEvilWindowsMobile
                 fileData[data++] = poolBalls[i];
             }
 
-            // tileX, tileY and dir are cast to sbyte, so values above 127 wrap.
             fileData[data++] = player.unit.type;
-            fileData[data++] = (sbyte)player.unit.tileX;
-            fileData[data++] = (sbyte)player.unit.tileY;
-            fileData[data++] = (sbyte)player.unit.dir;
+            fileData[data++] = player.unit.tileX;
+            fileData[data++] = player.unit.tileY;
+            fileData[data++] = player.unit.dir;
             fileData[data++] = player.unit.anim;
             fileData[data++] = player.unit.curHealth;
 
